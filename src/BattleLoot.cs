@@ -1,0 +1,337 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Spawns reward pickups when enemies die in campaign battles, from mission settings and a
+/// per-creature loot config.
+/// </summary>
+public class BattleLoot : MonoBehaviour
+{
+	public enum InBattleItemType
+	{
+		Fuel,
+		Coins,
+		Water,
+		Rage,
+		XmasBox,
+	}
+
+	public class InBattleItem
+	{
+		public InBattleItemType Type { get; set; }
+
+		public int RemainingDropCount { get; set; }
+
+		public int AmountPerDrop { get; set; }
+
+		public int ChanceWeight { get; set; }
+	}
+
+	public class InBattleItemsPool
+	{
+		private List<InBattleItem> pool = new List<InBattleItem>();
+
+		/// <summary>
+		/// Entries are ';'-separated, each "type dropCount amountPerDrop weight" separated by
+		/// spaces. Any entry with a wrong token count, unknown type or non-integer field is logged
+		/// and skipped, so a bad entry never aborts the rest. "stamina" maps to Fuel; Rage has no
+		/// config name.
+		/// </summary>
+		public void Init(string inBattleRewardString)
+		{
+			// Clearing first makes re-initialisation replace the pool rather than append to it.
+			pool.Clear();
+			string[] array = inBattleRewardString.Split(new char[1] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] array2 = array;
+			foreach (string text in array2)
+			{
+				string[] array3 = text.Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				if (array3.Length != 4)
+				{
+					Debug.LogWarning("in battle reward parsing failed: " + text);
+					continue;
+				}
+				InBattleItem inBattleItem = new InBattleItem();
+				if (array3[0].Equals("stamina", StringComparison.OrdinalIgnoreCase))
+				{
+					inBattleItem.Type = InBattleItemType.Fuel;
+				}
+				else if (array3[0].Equals("coins", StringComparison.OrdinalIgnoreCase))
+				{
+					inBattleItem.Type = InBattleItemType.Coins;
+				}
+				else if (array3[0].Equals("water", StringComparison.OrdinalIgnoreCase))
+				{
+					inBattleItem.Type = InBattleItemType.Water;
+				}
+				else if (array3[0].Equals("xmasBox", StringComparison.OrdinalIgnoreCase))
+				{
+					inBattleItem.Type = InBattleItemType.XmasBox;
+				}
+				else
+				{
+					Debug.LogWarning("in battle reward, unknown item: " + array3[0]);
+					continue;
+				}
+				int result2;
+				if (!int.TryParse(array3[1], out result2))
+				{
+					Debug.LogWarning("in battle reward parsing failed: " + text);
+					continue;
+				}
+				int result3;
+				if (!int.TryParse(array3[2], out result3))
+				{
+					Debug.LogWarning("in battle reward parsing failed: " + text);
+					continue;
+				}
+				int result4;
+				if (!int.TryParse(array3[3], out result4))
+				{
+					Debug.LogWarning("in battle reward parsing failed: " + text);
+					continue;
+				}
+				inBattleItem.RemainingDropCount = result2;
+				inBattleItem.AmountPerDrop = result3;
+				inBattleItem.ChanceWeight = result4;
+				pool.Add(inBattleItem);
+			}
+		}
+
+		public void Clear()
+		{
+			pool.Clear();
+		}
+
+		/// <summary>
+		/// Christmas boxes are excluded from the weighted draw and handed out in pool order, one
+		/// per call, until their drop count reaches zero.
+		/// </summary>
+		public InBattleItem GetXmasBox()
+		{
+			InBattleItem inBattleItem = pool.FirstOrDefault((InBattleItem i) => i.RemainingDropCount > 0 && i.Type == InBattleItemType.XmasBox);
+			if (inBattleItem != null)
+			{
+				inBattleItem.RemainingDropCount--;
+			}
+			return inBattleItem;
+		}
+
+		public InBattleItem GetItem()
+		{
+			// The filter is lazy and enumerated twice; both passes see the same items because
+			// nothing changes counts between them.
+			IEnumerable<InBattleItem> enumerable = pool.Where((InBattleItem i) => i.RemainingDropCount > 0 && i.Type != InBattleItemType.XmasBox);
+			int num = 0;
+			foreach (InBattleItem item2 in enumerable)
+			{
+				num += item2.ChanceWeight;
+			}
+			// Roulette pick: with weights 3 and 1, a roll of 0..2 picks the first and 3 the
+			// second. If the total is zero, Range(0, 0) returns 0, no item satisfies 0 < 0, and
+			// null is returned.
+			int num2 = UnityEngine.Random.Range(0, num);
+			int num3 = 0;
+			foreach (InBattleItem item3 in enumerable)
+			{
+				num3 += item3.ChanceWeight;
+				if (num2 < num3)
+				{
+					// The count is decremented on pick, so an item leaves the draw once its
+					// configured drops are used up.
+					item3.RemainingDropCount--;
+					return item3;
+				}
+			}
+			return null;
+		}
+	}
+
+	private class LootByUnit
+	{
+		private CreatureTemplate.CreatureType CreatureType { get; set; }
+
+		private int SpawnedLootCount { get; set; }
+
+		public int AmountPerDrop { get; private set; }
+
+		private int MaxLootCount { get; set; }
+
+		private int LootDropChance { get; set; }
+
+		/// <summary>
+		/// Config is "maxLootCount amountPerDrop dropChancePercent". Any parse failure zeroes every
+		/// field, so TryMakeLoot then never succeeds.
+		/// </summary>
+		public void Init(CreatureTemplate.CreatureType creatureType, string config)
+		{
+			CreatureType = creatureType;
+			string[] array = config.Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (array.Length != 3)
+			{
+				FailInit("Invalid tokens count: " + array.Length + " expected 3");
+				return;
+			}
+			int result2;
+			if (!int.TryParse(array[0], out result2))
+			{
+				FailInit("Failed to parse maxLootCount");
+				return;
+			}
+			int result3;
+			if (!int.TryParse(array[1], out result3))
+			{
+				FailInit("Failed to parse amountPerDrop");
+				return;
+			}
+			int result4;
+			if (!int.TryParse(array[2], out result4))
+			{
+				FailInit("Failed to parse lootDropChance");
+				return;
+			}
+			SpawnedLootCount = 0;
+			AmountPerDrop = result3;
+			MaxLootCount = result2;
+			LootDropChance = result4;
+		}
+
+		private void FailInit(string reason)
+		{
+			SpawnedLootCount = 0;
+			AmountPerDrop = 0;
+			MaxLootCount = 0;
+			LootDropChance = 0;
+			Debug.LogWarning(string.Format("Failed to parse {0} from config. CreatureType: {1}, reason: {2}", "LootByUnit", CreatureType, reason));
+		}
+
+		public bool TryMakeLoot(ICommonBehaviour dealer)
+		{
+			if (dealer == null || dealer.CreatureType != CreatureType)
+			{
+				return false;
+			}
+			// Caps drops per battle; the counter is only reset by Init.
+			if (SpawnedLootCount >= MaxLootCount)
+			{
+				return false;
+			}
+			// LootDropChance is a percentage: 30 gives a roll of 0..99 below 30, i.e. 30%. Values
+			// of 100 or more always drop.
+			if (UnityEngine.Random.Range(0, 100) < LootDropChance)
+			{
+				SpawnedLootCount++;
+				return true;
+			}
+			return false;
+		}
+	}
+
+	private int waterDropCount;
+
+	private InBattleItemsPool inBattleItemsPool = new InBattleItemsPool();
+
+	private InBattleItem tempWaterItem = new InBattleItem();
+
+	private LootByUnit lootByAustin = new LootByUnit();
+
+	public MissionsStorage.ActualMissionReward ActualMissionItemsReward { get; private set; }
+
+	private void Awake()
+	{
+		inBattleItemsPool.Init(GameController.Settings.Mission.InBattleReward);
+		lootByAustin.Init(CreatureTemplate.CreatureType.h_austin, BattleParams.Instance.AustinBattleLoot);
+	}
+
+	private void OnEnable()
+	{
+		Events.Instance.UnitKilled += OnUnitKilled;
+		GameController.Instance.UnitRegister.UnitWasAttacked += OnUnitWasAttacked;
+	}
+
+	private void OnDisable()
+	{
+		Events.Instance.UnitKilled -= OnUnitKilled;
+		// GameController may already be destroyed during scene teardown, so unsubscribing from it
+		// is guarded.
+		if (GameController.Instance != null)
+		{
+			GameController.Instance.UnitRegister.UnitWasAttacked -= OnUnitWasAttacked;
+		}
+	}
+
+	private void OnUnitKilled(CommonUnitBehaviour unit)
+	{
+		if (GameController.Settings.Mode == GameController.Mode.Campaign && unit.Team == UnitTeam.Right)
+		{
+			SpawnBattleLoot(unit);
+		}
+	}
+
+	private void OnUnitWasAttacked(ICommonBehaviour dealer, ICommonBehaviour attacked, int damage, DamageType dmgType, int dmgDirX, AttackOptions options)
+	{
+		// Unlike kill loot, this fires on the attack that left the target dead and is keyed to the
+		// dealer's creature type, so a single kill can drop both kinds.
+		if (GameController.Settings.Mode == GameController.Mode.Campaign && attacked.IsDead && lootByAustin.TryMakeLoot(dealer))
+		{
+			SpawnFxLoot(attacked, InBattleItemType.Coins, lootByAustin.AmountPerDrop);
+		}
+	}
+
+	public void CalcActualMissionReward(MissionInfo mission)
+	{
+		ActualMissionItemsReward = MissionsStorage.Instance.CalcActualMissionReward(mission);
+	}
+
+	private void SpawnBattleLoot(CommonUnitBehaviour unit)
+	{
+		GameController instance = GameController.Instance;
+		// Loot only spawns while the battle state is 0; kills after that state changes drop
+		// nothing.
+		if (instance.BattleState == 0)
+		{
+			InBattleItem randomInBattleItem = GetRandomInBattleItem(unit);
+			if (randomInBattleItem != null)
+			{
+				SpawnFxLoot(unit, randomInBattleItem.Type, randomInBattleItem.AmountPerDrop);
+			}
+		}
+	}
+
+	private void SpawnFxLoot(ICommonBehaviour unit, InBattleItemType itemType, int amountPerDrop)
+	{
+		FxLoot fxLoot = UnityEngine.Object.Instantiate(GameController.Instance.BattleEffects.FxLoot);
+		fxLoot.Init(itemType, amountPerDrop);
+		// Random offset of -8..7 on x and z, because the int Range excludes its upper bound, so
+		// pickups from one spot do not overlap exactly.
+		fxLoot.transform.position = unit.XYZ + new Vector3(UnityEngine.Random.Range(-8, 8), 0f, UnityEngine.Random.Range(-8, 8));
+	}
+
+	private InBattleItem GetRandomInBattleItem(CommonUnitBehaviour unit)
+	{
+		// Only 25% of kills drop anything; the checks below decide what.
+		if (UnityEngine.Random.Range(0, 100) >= 25)
+		{
+			return null;
+		}
+		if (WeeklyEventManager.Instance.IsXmasZombie(unit.CreatureType))
+		{
+			return inBattleItemsPool.GetXmasBox();
+		}
+		MissionInfo mission = GameController.Settings.Mission;
+		int num = (int)GameController.Instance.BattleDuration;
+		// Water drops are paced by battle time: at 65 s with an interval of 20, 65/20 = 3, so
+		// water can drop until waterDropCount passes 3. The item is reused and is never
+		// decremented, so it has no count limit of its own.
+		if (unit.InClickableZone && num / mission.WaterDropInterval >= waterDropCount)
+		{
+			waterDropCount++;
+			tempWaterItem.Type = InBattleItemType.Water;
+			tempWaterItem.AmountPerDrop = mission.WaterPerDrop;
+			return tempWaterItem;
+		}
+		return inBattleItemsPool.GetItem();
+	}
+}
