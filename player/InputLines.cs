@@ -1,0 +1,120 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// Reads the input lines (wait, click, show, scene, quit) and runs frames; with no input left it plays
+/// on until the game quits or the time limit passes.
+/// </summary>
+public class InputLines
+{
+    private readonly PlayerOptions options;
+
+    public InputLines(PlayerOptions options)
+    {
+        this.options = options;
+    }
+
+    public void Run(TextReader reader)
+    {
+        string line;
+        while ((line = reader.ReadLine()) != null)
+        {
+            if (Engine.QuitRequested || !Execute(line.Trim()))
+                return;
+        }
+
+        RunFrames(options.TimeLimit - Time.unscaledTime);
+    }
+
+    /// <summary>
+    /// Runs one input line; false when the player must stop.
+    /// </summary>
+    public bool Execute(string line)
+    {
+        if (line.Length == 0 || line.StartsWith("#"))
+            return true;
+
+        int space = line.IndexOf(' ');
+        string command = space < 0 ? line : line.Substring(0, space);
+        string argument = space < 0 ? "" : line.Substring(space + 1).Trim();
+        switch (command)
+        {
+            case "wait":
+                float seconds;
+                if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                    Debug.LogError("Player: wait needs seconds: " + line);
+                else
+                    RunFrames(seconds);
+                return !Engine.QuitRequested;
+            case "click":
+                Click(argument);
+                return true;
+            case "show":
+                Show(argument);
+                return true;
+            case "scene":
+                SceneManager.LoadScene(argument);
+                return true;
+            case "quit":
+                return false;
+        }
+
+        Debug.LogError("Player: unknown input line: " + line);
+        return true;
+    }
+
+    /// <summary>
+    /// Runs frames for the given seconds of real frame time, or until the game quits.
+    /// </summary>
+    public static void RunFrames(float seconds)
+    {
+        int frames = Mathf.RoundToInt(seconds / Engine.RealStep);
+        for (int i = 0; i < frames && !Engine.QuitRequested; i++)
+            Engine.Step();
+    }
+
+    public static void Click(string path)
+    {
+        GameObject target = GameObject.Find(path);
+        if (target == null)
+        {
+            Debug.LogWarning("Player: click " + path + ": no active object there");
+            return;
+        }
+
+        var button = target.GetComponent<Button>();
+        var toggle = target.GetComponent<Toggle>();
+        bool clicked = button != null ? button.Click() : toggle != null && toggle.Click();
+        Debug.Log("Player: click " + path + (clicked ? "" : ": refused (not interactable)"));
+    }
+
+    /// <summary>
+    /// Stands in for the map screen's buttons: the scene's MenuManager shows the menu of that class.
+    /// </summary>
+    public static void Show(string menuName)
+    {
+        Type menuManager = Type.GetType("MenuManager, Game");
+        object manager = menuManager?.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
+        if (manager == null)
+        {
+            Debug.LogWarning("Player: show " + menuName + ": no MenuManager in this scene");
+            return;
+        }
+
+        Type menu = typeof(Game).Assembly.GetTypes().FirstOrDefault(t => t.Name == menuName);
+        if (menu == null)
+        {
+            Debug.LogWarning("Player: show " + menuName + ": no such menu");
+            return;
+        }
+
+        menuManager.GetMethod("Show", new[] { typeof(Type) }).Invoke(manager, new object[] { menu });
+        Debug.Log("Player: show " + menuName);
+    }
+}

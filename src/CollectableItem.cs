@@ -1,0 +1,6 @@
+/// <summary>
+/// An item picked up during a battle; counted by reference.
+/// </summary>
+public class CollectableItem
+{
+}

@@ -1,0 +1,8 @@
+public enum DamageType
+{
+    Common,
+    Melee,
+    Range,
+    Explosion,
+    ImmortalBoss
+}

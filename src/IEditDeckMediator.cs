@@ -1,0 +1,6 @@
+/// <summary>
+/// The deck editor that its colleague views report to.
+/// </summary>
+public interface IEditDeckMediator
+{
+}

@@ -1,0 +1,7 @@
+namespace SaveGame
+{
+    public interface ISaver
+    {
+        void SaveItem<T>(string key, T value);
+    }
+}

@@ -1,0 +1,7 @@
+public enum UnitType
+{
+    Human,
+    Zombie,
+    Support,
+    Base
+}
