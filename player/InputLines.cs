@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -95,26 +94,30 @@ public class InputLines
     }
 
     /// <summary>
-    /// Stands in for the map screen's buttons: the scene's MenuManager shows the menu of that class.
+    /// Stands in for the map screen's buttons: the scene's MenuManager shows the menu of that class; a
+    /// debug panel, which is no menu, is opened by the Map scene.
     /// </summary>
     public static void Show(string menuName)
     {
-        Type menuManager = Type.GetType("MenuManager, Game");
-        object manager = menuManager?.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
-        if (manager == null)
+        Type type = typeof(Game).Assembly.GetTypes().FirstOrDefault(t => t.Name == menuName);
+        if (type == null)
         {
-            Debug.LogWarning("Player: show " + menuName + ": no MenuManager in this scene");
+            Debug.LogWarning("Player: show " + menuName + ": no such class");
             return;
         }
 
-        Type menu = typeof(Game).Assembly.GetTypes().FirstOrDefault(t => t.Name == menuName);
-        if (menu == null)
+        bool shown;
+        if (typeof(CommonMenu).IsAssignableFrom(type))
         {
-            Debug.LogWarning("Player: show " + menuName + ": no such menu");
-            return;
+            shown = MenuManager.Instance != null;
+            if (shown)
+                MenuManager.Instance.Show(type);
+        }
+        else
+        {
+            shown = MapScene.ShowPanel(type);
         }
 
-        menuManager.GetMethod("Show", new[] { typeof(Type) }).Invoke(manager, new object[] { menu });
-        Debug.Log("Player: show " + menuName);
+        Debug.Log("Player: show " + menuName + (shown ? "" : ": not in this scene"));
     }
 }

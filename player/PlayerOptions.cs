@@ -8,7 +8,7 @@ using UnityEngine;
 public class PlayerOptions
 {
     public const string Usage =
-        "usage: player SCENE [--mission N] [--pvp] [--event] [--seed N] [--platform android|ios|editor|linux] [--time SECONDS] [--trace]";
+        "usage: player SCENE [--mission N] [--pvp] [--event] [--seed N] [--platform android|ios|editor|linux] [--time SECONDS] [--trace] [--development]";
 
     public string Scene { get; private set; }
 
@@ -26,6 +26,11 @@ public class PlayerOptions
     /// Whether the engine prints what it plays, makes and destroys.
     /// </summary>
     public bool Trace { get; private set; }
+
+    /// <summary>
+    /// A development build rather than a production one.
+    /// </summary>
+    public bool Development { get; private set; }
 
     /// <summary>
     /// Seconds of real frame time after which the player stops when no input is left.
@@ -50,6 +55,9 @@ public class PlayerOptions
                     break;
                 case "--trace":
                     options.Trace = true;
+                    break;
+                case "--development":
+                    options.Development = true;
                     break;
                 case "--seed":
                     options.Seed = ParseInt(args, ++i);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// Unity's scene files: the first scene's bootstrap object and a builder for each scene that the code
@@ -19,10 +20,13 @@ public static class Scenes
         GameData.Register();
         Application.SetPlatform(options.Platform);
         Engine.Trace = options.Trace;
+        Game.IsProduction = !options.Development;
         if (options.Seed.HasValue)
             Random.InitState(options.Seed.Value);
 
         SceneManager.RegisterBuilder("Battle", BattleScene.Build);
+        SceneManager.RegisterBuilder("Map", MapScene.Build);
+        SceneManager.RegisterBuilder("AdBreak", AdBreakScene.Build);
         CreateBootstrap();
         SceneManager.sceneLoaded -= OnSceneLoaded;
         SceneManager.sceneLoaded += OnSceneLoaded;
@@ -35,12 +39,17 @@ public static class Scenes
     }
 
     /// <summary>
-    /// The first scene's object: Game, with the music player, kept for the whole run.
+    /// The first scene's object: Game, with the music player, the sounds and the flying rewards,
+    /// kept for the whole run.
     /// </summary>
     private static void CreateBootstrap()
     {
         var game = SceneObjects.Create("Game");
         var musicSource = SceneObjects.Create("Music", game.transform, typeof(AudioSource)).GetComponent<AudioSource>();
+        var flyingRewards = SceneObjects.Create("FlyingRewards", game.transform, typeof(RectTransform)).AddComponent<FlyingRewardAnimator>();
+        var rewardIcon = Prefabs.Create("flying_reward_icon");
+        rewardIcon.AddComponent<RectTransform>();
+        SerializedFields.Set(flyingRewards, "iconPrefab", rewardIcon.AddComponent<Image>());
 
         var audioPlayer = game.AddComponent<AudioPlayer>();
         SerializedFields.Set(audioPlayer, "musicSource", musicSource);
@@ -49,7 +58,8 @@ public static class Scenes
             AudioClip.Blank("music_battle_pve_normal", 120f),
             AudioClip.Blank("music_christmas", 120f)
         });
-        game.AddComponent<Game>();
+        SoundObjects.Create(game);
+        SerializedFields.Set(game.AddComponent<Game>(), "flyingRewardAnimator", flyingRewards);
         SceneObjects.Activate();
     }
 }

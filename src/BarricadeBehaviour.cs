@@ -102,7 +102,7 @@ public class BarricadeBehaviour : CommonBaseBehaviour
 		// With immortal bases on, hits still spark, blink and show damage text but never reduce
 		// health.
 		if (!Settings.Instance.LocalSave.IsImmortalBasesOn)
-			HealthPoints.Subtract(damage, options.TryGet<bool>(AttackOption.DamagePastShield));
+			HealthPoints.Subtract(damage, options.TryGet<bool>(AttackOption.DamagePastShield, false));
 
 		DoBlinkOnHit();
 		SpawnDamageTextOnHit(spawnPos + new Vector3(20f, 0f, 0f), damage);

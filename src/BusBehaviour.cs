@@ -124,7 +124,7 @@ public class BusBehaviour : CommonBaseBehaviour
 		base.Attacked(dealer, damage, dmgType, dmgDirX, options);
 
 		if (!Settings.Instance.LocalSave.IsImmortalBasesOn)
-			HealthPoints.Subtract(dmg, options.TryGet<bool>(AttackOption.DamagePastShield));
+			HealthPoints.Subtract(dmg, options.TryGet<bool>(AttackOption.DamagePastShield, false));
 
 		CheckDamageForShieldParts();
 

@@ -1198,11 +1198,13 @@ public class GameController : SceneController
             case UnitTeam.Left:
                 return LeftTeam;
             case UnitTeam.Right:
+            case UnitTeam.Bandit:
                 return RightTeam;
             case UnitTeam.Neutral:
                 return NeutralTeam;
             default:
-                // Only Left, Right and Neutral are valid; any other value throws.
+                // Only Left, Right (Bandit is the right team) and Neutral are valid; any other value
+                // throws.
                 throw new UnityException();
         }
     }

@@ -144,7 +144,7 @@ public class GrenaderBehaviour : HumanBehaviour
  
     private bool IsGrenadeThrowAvailable()
     {
-        if (GameController.Instance == null || GameController.Instance.BattleState != GameController.GameplayState.Battle)
+        if (GameController.Instance == null || GameController.Instance.BattleState != GameController.BattleStateEnum.InProgress)
             return false;
  
         if (GrenadeRequested)

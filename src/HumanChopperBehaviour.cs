@@ -147,7 +147,7 @@ public class HumanChopperBehaviour : HumanBehaviour
     /// </summary>
     private bool IsActionRequestAvailable()
     {
-        if (GameController.Instance == null || GameController.Instance.BattleState != GameController.State.Playing)
+        if (GameController.Instance == null || GameController.Instance.BattleState != GameController.BattleStateEnum.InProgress)
         {
             return false;
         }

@@ -9,6 +9,8 @@ public interface ICommonBehaviour : IBounds
 
     CreatureTemplate.CreatureType CreatureType { get; }
 
+    UnitTeam Team { get; }
+
     bool IsDead { get; }
 
     Vector3 XYZ { get; set; }

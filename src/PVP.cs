@@ -205,7 +205,7 @@ public class Room
         jobject.Add(new Newtonsoft.Json.Linq.JProperty("Medals", new Newtonsoft.Json.Linq.JArray(this.Medals)));
         jobject.Add(new Newtonsoft.Json.Linq.JProperty("CurUserIdx", this.CurUserIdx));
         jobject.Add(new Newtonsoft.Json.Linq.JProperty("CurUserMedals", new Newtonsoft.Json.Linq.JArray(this.CurUserMedals)));
-        jobject.Add(new Newtonsoft.Json.Linq.JProperty("CurUserLostTo", new Newtonsoft.Json.Linq.JArray(this.CurUserLostTo)));
+        jobject.Add(new Newtonsoft.Json.Linq.JProperty("CurUserLostTo", new Newtonsoft.Json.Linq.JArray(this.CurUserLostTo ?? new int[0])));
         jobject.Add(new Newtonsoft.Json.Linq.JProperty("Size", this.Size));
         jobject.Add(new Newtonsoft.Json.Linq.JProperty("MinPromotePlace", this.MinPromotePlace));
         jobject.Add(new Newtonsoft.Json.Linq.JProperty("MaxLeague", this.MaxLeague));

@@ -115,16 +115,13 @@ public class PushManager
 		push = creature.PushInfo.ApplyResistTo(push);
 		if (!(Mathf.Abs(push) < 0.0001f))
 		{
-			GameController.Instance.FreezeManager.PushFreeze(unit);
-			Vector3 oldValue = Vector3.zero;
 			Vector3 value = Vector3.zero;
 			// The tween drives an offset from zero towards push times direction, and each update
 			// moves the unit by the change since the last update, so other movement during the
 			// push is kept.
 			Tweener tween = DOTween.To(() => value, delegate(Vector3 pos)
 			{
-				TryMoveByPush(unit, pos - oldValue);
-				oldValue = value;
+				TryMoveByPush(unit, pos - value);
 				value = pos;
 			}, new Vector3(push * (float)dmgDirX, 0f, 0f), pushTime);
 			tween.SetEase(ease);
@@ -137,6 +134,7 @@ public class PushManager
 			tween.SetAutoKill(false);
 			tween.SetUpdate(UpdateType.Fixed);
 			SetPushTweener(unit, tween);
+			GameController.Instance.FreezeManager.PushFreeze(unit);
 		}
 	}
 

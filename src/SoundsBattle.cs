@@ -414,7 +414,7 @@ public class SoundsBattle : MonoBehaviour
     /// </summary>
     public void SpecialMeleeHit(ICommonBehaviour dealer, AudioSource source)
     {
-        if (dealer != null && dealer.Type == CreatureTemplate.CreatureType.Human)
+        if (dealer != null && dealer.Type == UnitType.Human)
         {
             AudioClip sound = null;
             if (specialHumanMeleeCritClips.TryGetValue(dealer.CreatureType, out sound))
@@ -430,7 +430,7 @@ public class SoundsBattle : MonoBehaviour
     /// </summary>
     public void MeleeHit(bool isCritical, ICommonBehaviour dealer)
     {
-        if (dealer != null && dealer.Type == CreatureTemplate.CreatureType.Human)
+        if (dealer != null && dealer.Type == UnitType.Human)
         {
             AudioClip critSound = (isCritical) ? soundMeleeCritAttack : null;
             soundsMeleeAttacksHumans.PlaySound(critSound);
@@ -458,7 +458,7 @@ public class SoundsBattle : MonoBehaviour
     /// </summary>
     public void RangeHit(ICommonBehaviour dealer)
     {
-        if (dealer != null && dealer.Type == CreatureTemplate.CreatureType.Human)
+        if (dealer != null && dealer.Type == UnitType.Human)
         {
             Manager.PlaySound(sourceHumanAttack, soundRangeHit);
         }

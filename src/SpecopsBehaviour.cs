@@ -19,7 +19,7 @@ public class SpecopsBehaviour : HumanRangeBehaviour
 		base.OnDieAnimEvent();
 
 		// Fires during the fall even after the three rounds run out.
-		Fire(firesTillRelease: true, fireEvenWithoutAmmo: true);
+		Fire(spawnBullet: true);
 	}
 
 	protected override Vector3 GetDieAnimationScaleX()

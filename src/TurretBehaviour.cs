@@ -244,7 +244,7 @@ public class TurretBehaviour: CommonBaseBehaviour, NoiseManager.INoiseEntity
 
 	private void Fire()
 	{
-		SoundManager.Instance.TryPlayOn<SoundsBattle>(m => m.WeaponShoot(soundOrigin: null, type: Creature.Weapon.Type, list: shootSoundList));
+		SoundManager.Instance.TryPlayOn<SoundsBattle>(m => m.WeaponShoot(source: null, type: Creature.Weapon.Type, soundList: shootSoundList));
 		Creature.Weapon.Cage.SpendAmmo(1);
 
 		debugBulletsSpawned++;

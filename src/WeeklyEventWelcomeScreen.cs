@@ -57,7 +57,7 @@ public class WeeklyEventWelcomeScreen : WindowMenu
 
         // For a coming event, OK is replaced with a go-to-event button and the second text is
         // shown; other states keep the prefab layout.
-        if (WeeklyEventManager.Instance.EventData.EventState == EventData.States.Coming)
+        if (WeeklyEventManager.Instance.EventData.EventState == WeeklyEventData.EventStates.Preparation)
         {
             buttonOk.gameObject.SetActive(false);
             buttonGoToEvent.gameObject.SetActive(true);

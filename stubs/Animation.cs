@@ -121,7 +121,7 @@ namespace UnityEngine
             normalized = normalizedTime;
             fresh = true;
             if (Engine.Trace)
-                Engine.TraceLog(name + " plays " + (clip != null ? clip.name : "#" + stateNameHash));
+                Engine.TraceLog((transform.root != transform ? transform.root.name + "/" : "") + name + " plays " + (clip != null ? clip.name : "#" + stateNameHash));
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo
@@ -158,6 +158,9 @@ namespace UnityEngine
 
         internal override bool Ticks => true;
         internal override void EnableInternal() => EnterDefault();
+
+        // Unity resets a disabled animator to its default state.
+        internal override void DisableInternal() => stateHash = 0;
 
         internal override void Tick(float deltaTime)
         {

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's sound, which keeps state and plays nothing: AudioClip, AudioSource, the mixer
-// (playing for the clip's length over |pitch| in scaled time) and AudioListener.
+// Stand-in for UnityEngine's sound, which keeps state and plays nothing: AudioClip, AudioSource
+// (playing for the clip's length over |pitch| in scaled time), AudioListener and the Audio mixer.
 using System;
 using System.Collections.Generic;
 

@@ -74,8 +74,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Destroys every object at once without lifecycle calls (but the prefab assets that the
-        /// Resources and AssetBundle registries reach), kills all tweens, resets Time, clears pending
+        /// Destroys every object at once: scene objects with OnDisable and OnDestroy, prefab assets
+        /// without (but those that the Resources and AssetBundle registries reach), kills all tweens, resets Time, clears pending
         /// work and the active scene, and makes PlayerPrefs read its file again.
         /// </summary>
         public static void Reset()
@@ -577,7 +577,10 @@ namespace UnityEngine
             var reached = new HashSet<object>();
             foreach (Object asset in Resources.Registered().Concat(AssetBundle.RegisteredAssets()))
                 Cloner.CollectReferences(asset, reached);
-            foreach (GameObject root in SceneRoots.Concat(AssetRoots.Where(r => !reached.Contains(r))).ToArray())
+            // Scene objects go with OnDisable and OnDestroy, as when the application closes; assets without.
+            foreach (GameObject root in SceneRoots.ToArray())
+                DestroyNow(root, true);
+            foreach (GameObject root in AssetRoots.Where(r => !reached.Contains(r)).ToArray())
                 DestroyNow(root, false);
             SceneRoots.Clear();
             pendingStarts.Clear();

@@ -54,9 +54,17 @@ namespace UnityEngine
         {
             public float duration = 5f;
             public bool loop = true, playOnAwake = true, emission = true, velocity, sheet;
+            public MinMaxGradient startColor = Color.white;
             public MinMaxCurve startLifetime = 5f, rateOverTime = 10f, velocityX, velocityY, frameOverTime = new MinMaxCurve(1f, AnimationCurve.Linear(0f, 0f, 1f, 1f));
             public float radius = 1f;
             public Vector3 shapeScale = Vector3.one;
+        }
+
+        public struct MinMaxGradient
+        {
+            public MinMaxGradient(Color color) => this.color = color;
+            public Color color { get; set; }
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
 
         public struct MainModule
@@ -67,6 +75,7 @@ namespace UnityEngine
             public bool loop { get => d.loop; set => d.loop = value; }
             public bool playOnAwake { get => d.playOnAwake; set => d.playOnAwake = value; }
             public MinMaxCurve startLifetime { get => d.startLifetime; set => d.startLifetime = value; }
+            public MinMaxGradient startColor { get => d.startColor; set => d.startColor = value; }
             public float startLifetimeMultiplier { get => d.startLifetime.Multiplier; set => d.startLifetime = d.startLifetime.WithMultiplier(value); }
         }
 

@@ -95,6 +95,7 @@ namespace UnityEngine
 
         /// <summary>Stand-in only: makes the bundle loadable by LoadFromFile with a path ending in that name.</summary>
         public static void Register(string bundleName, AssetBundle bundle) => bundles[bundleName] = bundle;
+        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() => bundles.Values.Where(b => b.loaded).ToArray();
         internal static IEnumerable<Object> RegisteredAssets() => bundles.Values.SelectMany(b => b.contents.Select(kv => kv.Value));
 
         /// <summary>Stand-in only: adds an asset under a name or path.</summary>

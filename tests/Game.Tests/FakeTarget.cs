@@ -16,6 +16,8 @@ public class FakeTarget : ICommonBehaviour
 
     public CreatureTemplate.CreatureType CreatureType { get; set; }
 
+    public UnitTeam Team { get; set; }
+
     public bool IsDead { get; set; }
 
     public Vector3 XYZ { get; set; }

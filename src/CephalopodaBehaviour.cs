@@ -1,0 +1,6 @@
+/// <summary>
+/// The cephalopoda: a zombie whose death wins the battle.
+/// </summary>
+public class CephalopodaBehaviour : ZombieBehaviour
+{
+}

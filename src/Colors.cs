@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class Colors
+{
+    public static readonly Color DefaultUnitColor = Color.white;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The battle's debug tools holder.
+/// </summary>
+public class DebugManager : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// An area effect that hooks itself to each zone of its template.
+/// </summary>
+public interface IAoeEffectSubscriber
+{
+    void AoeSubscribe(AoeObject aoe);
+}

@@ -1,0 +1,6 @@
+public enum InGameCurrencies
+{
+    Coins,
+    Prem,
+    Spins
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A colour laid over the main camera's picture.
+/// </summary>
+public class ScreenColorOverlay : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+public enum UnitTeam
+{
+    Left,
+    Right,
+    Neutral,
+    Bandit,
+    None
+}
