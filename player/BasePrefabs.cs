@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using static SceneObjects;
 
 /// <summary>
 /// The bases' prefabs and assets with blank art: the bus, the barricade, the bandit truck and the
@@ -18,12 +19,12 @@ public static class BasePrefabs
         SerializedFields.Set(bus, "carAudioSource", prefab.AddComponent<AudioSource>());
         SerializedFields.Set(bus, "stopX", -347f);
 
-        GameObject carcass = Child("carcass", prefab);
+        GameObject carcass = PrefabChild(prefab, "carcass");
         carcass.AddComponent<SpriteRenderer>().sprite = Sprite.Blank("bus", 300, 150);
         SerializedFields.Set(bus, "carcass", carcass.transform);
-        SerializedFields.Set(bus, "spawner", Child("HumanSpawner", prefab).AddComponent<HumanSpawner>());
+        SerializedFields.Set(bus, "spawner", PrefabChild(prefab, "HumanSpawner").AddComponent<HumanSpawner>());
 
-        GameObject billObject = Child("bill", prefab);
+        GameObject billObject = PrefabChild(prefab, "bill");
         billObject.SetActive(false);
         billObject.AddComponent<SpriteRenderer>().sprite = Sprite.Blank("bill", 40, 80);
         var bill = billObject.AddComponent<BusBill>();
@@ -41,9 +42,9 @@ public static class BasePrefabs
         GameObject prefab = Prefabs.Create("barricade");
         var barricade = prefab.AddComponent<BarricadeBehaviour>();
         foreach (string sprite in new[] { "bg2", "bg2Mask", "bg1", "bg1Mask", "fg", "fgMask" })
-            SerializedFields.Set(barricade, sprite, Child(sprite, prefab).AddComponent<SpriteRenderer>());
+            SerializedFields.Set(barricade, sprite, PrefabChild(prefab, sprite).AddComponent<SpriteRenderer>());
 
-        GameObject zombieNode = Child("zombieNode", prefab);
+        GameObject zombieNode = PrefabChild(prefab, "zombieNode");
         zombieNode.SetActive(false);
         SerializedFields.Set(barricade, "zombieNode", zombieNode.transform);
         SerializedFields.Set(barricade, "zombieSpawnerPrefab", zombieSpawnerPrefab);
@@ -79,7 +80,7 @@ public static class BasePrefabs
         prefab.AddComponent<SpriteRenderer>().sprite = Sprite.Blank("bandit_truck", 200, 120);
         var controller = prefab.AddComponent<BanditTruckController>();
         var behaviour = prefab.AddComponent<BanditTruckBehaviour>();
-        SerializedFields.Set(controller, "spawner", Child("BanditSpawner", prefab).AddComponent<BanditSpawner>());
+        SerializedFields.Set(controller, "spawner", PrefabChild(prefab, "BanditSpawner").AddComponent<BanditSpawner>());
         SerializedFields.Set(controller, "behaviour", behaviour);
         SerializedFields.Set(behaviour, "explosionOnDeath", Explosions(prefab));
         SerializedFields.Set(behaviour, "healthBar", HealthBar(prefab));
@@ -108,13 +109,6 @@ public static class BasePrefabs
         return banditsBase;
     }
 
-    private static GameObject Child(string name, GameObject parent)
-    {
-        GameObject child = Prefabs.Create(name);
-        child.transform.SetParent(parent.transform, false);
-        return child;
-    }
-
     private static Animator Animator(GameObject go, params AnimationClip[] clips)
     {
         var animator = go.AddComponent<Animator>();
@@ -128,11 +122,11 @@ public static class BasePrefabs
     /// </summary>
     private static GameObject Explosions(GameObject parent)
     {
-        GameObject root = Child("ExplosionOnDeath", parent);
+        GameObject root = PrefabChild(parent, "ExplosionOnDeath");
         root.SetActive(false);
         for (int i = 1; i <= 4; i++)
         {
-            GameObject explosion = Child("explosion" + i, root);
+            GameObject explosion = PrefabChild(root, "explosion" + i);
             explosion.SetActive(false);
             explosion.AddComponent<SpriteRenderer>();
             explosion.AddComponent<AnimationEventHandler>();
@@ -145,6 +139,6 @@ public static class BasePrefabs
 
     private static FxHealthBar HealthBar(GameObject parent)
     {
-        return Child("HealthBar", parent).AddComponent<FxHealthBar>();
+        return PrefabChild(parent, "HealthBar").AddComponent<FxHealthBar>();
     }
 }

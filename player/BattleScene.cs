@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneObjects;
 
 /// <summary>
 /// The "Battle" scene: GameController with its serialized fields and placeholder prefabs, the
@@ -176,18 +177,18 @@ public static class BattleScene
     private static VictoryMenu VictoryMenuPrefab()
     {
         var menu = Prefab<VictoryMenu>("VictoryMenu", typeof(RectTransform));
-        Set(menu, "buttonContinue", Child<Button>(menu, "ButtonContinue", typeof(Image)));
-        Set(menu, "textStars", Child<Text>(menu, "Stars"));
-        Set(menu, "textReward", Child<Text>(menu, "Reward"));
+        Set(menu, "buttonContinue", UIChild(menu, "ButtonContinue", typeof(Image)).AddComponent<Button>());
+        Set(menu, "textStars", UIChild(menu, "Stars").AddComponent<Text>());
+        Set(menu, "textReward", UIChild(menu, "Reward").AddComponent<Text>());
         return menu;
     }
 
     private static DefeatMenu DefeatMenuPrefab()
     {
         var menu = Prefab<DefeatMenu>("DefeatMenu", typeof(RectTransform));
-        Set(menu, "buttonRetry", Child<Button>(menu, "ButtonRetry", typeof(Image)));
-        Set(menu, "buttonExit", Child<Button>(menu, "ButtonExit", typeof(Image)));
-        Set(menu, "textTitle", Child<Text>(menu, "Title"));
+        Set(menu, "buttonRetry", UIChild(menu, "ButtonRetry", typeof(Image)).AddComponent<Button>());
+        Set(menu, "buttonExit", UIChild(menu, "ButtonExit", typeof(Image)).AddComponent<Button>());
+        Set(menu, "textTitle", UIChild(menu, "Title").AddComponent<Text>());
         return menu;
     }
 
@@ -196,24 +197,6 @@ public static class BattleScene
         var manager = Prefab<MissionObjectsManager>("MissionObjectsManager");
         Set(manager, "objectPrefabs", ScriptableObject.CreateInstance<PrefabsHolder>());
         return manager;
-    }
-
-    private static T Prefab<T>(string name, params Type[] components) where T : Component
-    {
-        GameObject prefab = Prefabs.Create(name);
-        foreach (Type component in components)
-            prefab.AddComponent(component);
-        return prefab.GetComponent<T>() ?? prefab.AddComponent<T>();
-    }
-
-    private static T Child<T>(Component parent, string name, params Type[] components) where T : Component
-    {
-        GameObject child = Prefabs.Create(name);
-        child.transform.SetParent(parent.transform, false);
-        child.AddComponent<RectTransform>();
-        foreach (Type component in components)
-            child.AddComponent(component);
-        return child.AddComponent<T>();
     }
 
     private static void Set(object target, string field, object value)

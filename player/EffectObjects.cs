@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneObjects;
 
 /// <summary>
 /// The battle's effects and systems objects, with blank art: the effect and explosion prefabs, the
@@ -136,17 +137,17 @@ public static class EffectObjects
     private static SpecOpsDrop SpecOpsDrop()
     {
         GameObject prefab = Prefab(CreatureTemplate.CreatureType.h_specops.ToString());
-        GameObject flare = Child(prefab, "flare");
+        GameObject flare = PrefabChild(prefab, "flare");
         var flareAnimator = flare.AddComponent<Animator>();
         var flareController = new RuntimeAnimatorController(
             Clip("Spawn", 0.5f, false), Clip("Idle", 3f, false), Clip("Disappear", 0.5f, false));
         flareController.SetNext("Spawn", "Idle");
         flareController.SetNext("Idle", "Disappear");
         flareAnimator.runtimeAnimatorController = flareController;
-        GameObject spawn = Child(prefab, "spawn");
+        GameObject spawn = PrefabChild(prefab, "spawn");
         spawn.SetActive(false);
-        GameObject light = Child(prefab, "light");
-        GameObject smokeHolder = Child(prefab, "smoke");
+        GameObject light = PrefabChild(prefab, "light");
+        GameObject smokeHolder = PrefabChild(prefab, "smoke");
 
         var drop = prefab.AddComponent<SpecOpsDrop>();
         var fading = prefab.AddComponent<FadingBattleFx>();
@@ -204,13 +205,13 @@ public static class EffectObjects
     {
         GameObject prefab = Prefab(name);
         var component = prefab.AddComponent<T>();
-        SerializedFields.Set(component, spriteField, Child(prefab, "sprite").AddComponent<SpriteRenderer>());
+        SerializedFields.Set(component, spriteField, PrefabChild(prefab, "sprite").AddComponent<SpriteRenderer>());
         return component;
     }
 
     private static GameObject WithChildSprite(GameObject prefab)
     {
-        Child(prefab, "sprite").AddComponent<SpriteRenderer>();
+        PrefabChild(prefab, "sprite").AddComponent<SpriteRenderer>();
         return prefab;
     }
 
@@ -220,13 +221,6 @@ public static class EffectObjects
         foreach (Type component in components)
             prefab.AddComponent(component);
         return prefab;
-    }
-
-    private static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = Prefabs.Create(name);
-        child.transform.SetParent(parent.transform, false);
-        return child;
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneObjects;
 
 /// <summary>
 /// The weekly event's menus as prefabs with blank art, and the battle HUD's zombies counter, for the
@@ -38,8 +39,8 @@ public static class EventMenus
     private static CommonMenu EventMenu()
     {
         var menu = Prefab<WeeklyEventMenu>("WeeklyEventMenu", typeof(RectTransform));
-        var panel = Child(menu, "Panel", typeof(RectTransform));
-        var fade = Child(menu, "Fade", typeof(RawImage));
+        var panel = UIChild(menu, "Panel", typeof(RectTransform));
+        var fade = UIChild(menu, "Fade", typeof(RawImage));
         fade.SetActive(false);
         Set(menu, "movablePart", (RectTransform)panel.transform);
         Set(menu, "fadeImage", fade.GetComponent<RawImage>());
@@ -48,33 +49,33 @@ public static class EventMenus
         Set(menu, "timerText", Label(panel, "Timer"));
         Set(menu, "buttonPlay", Button(panel, "Play"));
 
-        var list = Child(panel, "Leaderboard", typeof(RectTransform));
+        var list = UIChild(panel, "Leaderboard", typeof(RectTransform));
         var panels = list.AddComponent(GameType("WeeklyEventMenuPanelsController"));
         Set(panels, "prefabPanel", Row("Row"));
         Set(panels, "prefabRewardPanel", RewardRow());
-        Set(panels, "panelsGroup", Child(list, "Rows", typeof(VerticalLayoutGroup)).GetComponent<VerticalLayoutGroup>());
+        Set(panels, "panelsGroup", UIChild(list, "Rows", typeof(VerticalLayoutGroup)).GetComponent<VerticalLayoutGroup>());
         var me = Row("Me");
         me.transform.SetParent(list.transform, false);
         Set(panels, "panelMe", me);
 
-        var waiting = Child(panel, "Waiting", typeof(RectTransform));
+        var waiting = UIChild(panel, "Waiting", typeof(RectTransform));
         var indicator = waiting.AddComponent(GameType("WeeklyEventWaitingIndicatorController"));
-        var animator = Child(waiting, "Spinner", typeof(Image)).AddComponent<Animator>();
+        var animator = UIChild(waiting, "Spinner", typeof(Image)).AddComponent<Animator>();
         animator.runtimeAnimatorController = new RuntimeAnimatorController(new[] { new AnimationClip("Idle", 1f), new AnimationClip("Green", 1f) });
-        var fadeFg = Child(waiting, "FadeFg", typeof(RawImage));
+        var fadeFg = UIChild(waiting, "FadeFg", typeof(RawImage));
         fadeFg.SetActive(false);
         Set(indicator, "animator", animator);
         Set(indicator, "fadeFg", fadeFg.GetComponent<RawImage>());
 
-        var xmas = Child(panel, "XmasHead", typeof(RectTransform));
+        var xmas = UIChild(panel, "XmasHead", typeof(RectTransform));
         xmas.SetActive(false);
         var head = xmas.AddComponent<WeeklyEventMenuXmasHead>();
         Set(head, "titleText", Label(xmas, "Title"));
         Set(head, "personalGoalText", Label(xmas, "Goal"));
-        Set(head, "barFiller", (RectTransform)Child(xmas, "BarFiller", typeof(Image)).transform);
-        Set(head, "diagonalLines", Child(xmas, "Lines", typeof(Image)).GetComponent<Image>());
+        Set(head, "barFiller", (RectTransform)UIChild(xmas, "BarFiller", typeof(Image)).transform);
+        Set(head, "diagonalLines", UIChild(xmas, "Lines", typeof(Image)).GetComponent<Image>());
         Set(head, "boxCounter", Label(xmas, "Boxes"));
-        Set(head, "icon", Child(xmas, "Icon", typeof(Image)).GetComponent<Image>());
+        Set(head, "icon", UIChild(xmas, "Icon", typeof(Image)).GetComponent<Image>());
         Set(menu, "xmasHead", head);
         return menu;
     }
@@ -84,7 +85,7 @@ public static class EventMenus
         var row = Prefab<WeeklyEventPanel>(name, typeof(RectTransform));
         foreach (string field in new[] { "positionText", "deckText", "nickText", "bestText", "totalText" })
             Set(row, field, Label(row, field));
-        var mark = Child(row, "MeMark", typeof(Image));
+        var mark = UIChild(row, "MeMark", typeof(Image));
         mark.SetActive(false);
         Set(row, "meMark", mark);
         return row;
@@ -94,7 +95,7 @@ public static class EventMenus
     {
         var row = Prefab<WeeklyEventRewardPanel>("RewardRow", typeof(RectTransform));
         Set(row, "positionsText", Label(row, "Positions"));
-        var reward = Child(row, "Reward", typeof(RectTransform)).AddComponent<RewardPanel>();
+        var reward = UIChild(row, "Reward", typeof(RectTransform)).AddComponent<RewardPanel>();
         SetRewardPanel(reward);
         Set(row, "rewardPanel", reward);
         return row;
@@ -105,7 +106,7 @@ public static class EventMenus
         var menu = Prefab<WeeklyEventRewardMenu>("WeeklyEventRewardMenu", typeof(RectTransform));
         var rewardPrefab = Prefab<RewardPanel>("RewardPanel", typeof(RectTransform));
         SetRewardPanel(rewardPrefab);
-        var place = Child(menu, "RewardPanelPlace", typeof(RectTransform));
+        var place = UIChild(menu, "RewardPanelPlace", typeof(RectTransform));
         var instance = place.AddComponent<PrefabInstance>();
         Set(instance, "prefab", rewardPrefab.gameObject);
         Set(menu, "rewardPanelInstance", instance);
@@ -113,12 +114,12 @@ public static class EventMenus
         Set(menu, "buttonOk", Button(menu, "Ok"));
         foreach (string field in new[] { "killedZombiesText", "eventCompletedText", "congratulationsText", "yourRewardText", "buttonOkText" })
             Set(menu, field, Label(menu, field));
-        var content = Child(menu, "Content", typeof(CanvasGroup));
+        var content = UIChild(menu, "Content", typeof(CanvasGroup));
         Set(menu, "mainContent", content.GetComponent<CanvasGroup>());
-        Set(menu, "fade", Child(menu, "Fade", typeof(CanvasGroup)).GetComponent<CanvasGroup>());
-        Set(menu, "star", Child(menu, "Star", typeof(Image)).GetComponent<Image>());
-        Set(menu, "divIcon", (RectTransform)Child(menu, "DivIcon", typeof(Image)).transform);
-        Set(menu, "divPanel", (RectTransform)Child(menu, "DivPanel", typeof(Image)).transform);
+        Set(menu, "fade", UIChild(menu, "Fade", typeof(CanvasGroup)).GetComponent<CanvasGroup>());
+        Set(menu, "star", UIChild(menu, "Star", typeof(Image)).GetComponent<Image>());
+        Set(menu, "divIcon", (RectTransform)UIChild(menu, "DivIcon", typeof(Image)).transform);
+        Set(menu, "divPanel", (RectTransform)UIChild(menu, "DivPanel", typeof(Image)).transform);
         return menu;
     }
 
@@ -143,7 +144,7 @@ public static class EventMenus
     {
         var menu = Prefab<WeeklyEventEndBattleMenu>("WeeklyEventEndBattleMenu", typeof(RectTransform));
         Set(menu, "killedText", Label(menu, "Killed"));
-        var reward = Child(menu, "Reward", typeof(RectTransform)).AddComponent<RewardPanel>();
+        var reward = UIChild(menu, "Reward", typeof(RectTransform)).AddComponent<RewardPanel>();
         SetRewardPanel(reward);
         Set(menu, "rewardPanel", reward);
         Set(menu, "buttonOk", Button(menu, "Ok"));
@@ -152,7 +153,7 @@ public static class EventMenus
 
     private static void SetRewardPanel(RewardPanel panel)
     {
-        Set(panel, "icon", Child(panel, "Icon", typeof(Image)).GetComponent<Image>());
+        Set(panel, "icon", UIChild(panel, "Icon", typeof(Image)).GetComponent<Image>());
         Set(panel, "title", Label(panel, "Title"));
         Set(panel, "contents", Label(panel, "Contents"));
     }
@@ -165,29 +166,6 @@ public static class EventMenus
         return typeof(Game).Assembly.GetType(name, true);
     }
 
-    private static T Prefab<T>(string name, params Type[] components) where T : Component
-    {
-        var go = Prefabs.Create(name);
-        foreach (Type component in components)
-            go.AddComponent(component);
-        return go.AddComponent<T>();
-    }
-
-    private static GameObject Child(Component parent, string name, params Type[] components)
-    {
-        return Child(parent.gameObject, name, components);
-    }
-
-    private static GameObject Child(GameObject parent, string name, params Type[] components)
-    {
-        var go = Prefabs.Create(name);
-        go.transform.SetParent(parent.transform, false);
-        go.AddComponent<RectTransform>();
-        foreach (Type component in components)
-            go.AddComponent(component);
-        return go;
-    }
-
     private static TextV2 Label(Component parent, string name)
     {
         return Label(parent.gameObject, name);
@@ -195,7 +173,7 @@ public static class EventMenus
 
     private static TextV2 Label(GameObject parent, string name)
     {
-        return Child(parent, name, typeof(Text)).AddComponent<TextV2>();
+        return UIChild(parent, name, typeof(Text)).AddComponent<TextV2>();
     }
 
     private static Button Button(Component parent, string name)
@@ -205,7 +183,7 @@ public static class EventMenus
 
     private static Button Button(GameObject parent, string name)
     {
-        return Child(parent, name, typeof(Image), typeof(Button)).GetComponent<Button>();
+        return UIChild(parent, name, typeof(Image), typeof(Button)).GetComponent<Button>();
     }
 
     private static void Set(object target, string field, object value)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneObjects;
 
 /// <summary>
 /// The "Map" scene: the camera, the HUD canvas with the MapController and the MenuManager holding the
@@ -75,13 +76,13 @@ public static class MapScene
     private static CommonMenu ShopMenu()
     {
         var menu = Prefab<AssistantPackShopMenu>("AssistantPackShopMenu", typeof(CanvasGroup));
-        var scroll = Child(menu, "Scroll", typeof(ScrollRect));
+        var scroll = UIChild(menu, "Scroll", typeof(ScrollRect));
         Rect(scroll, 1024, 700);
-        var content = Child(scroll, "Content", typeof(VerticalLayoutGroup));
+        var content = UIChild(scroll, "Content", typeof(VerticalLayoutGroup));
         Rect(content, 1024, 3000);
         scroll.GetComponent<ScrollRect>().content = (RectTransform)content.transform;
 
-        var fade = Child(menu, "CraftRewardFade", typeof(RawImage));
+        var fade = UIChild(menu, "CraftRewardFade", typeof(RawImage));
         Set(menu, "caption", Label(menu, "Caption", ""));
         Set(menu, "panelPrefab", CardPrefab());
         Set(menu, "imagesBoxes", Sprites("box", 2));
@@ -106,7 +107,7 @@ public static class MapScene
     private static QuestRewardCard CardPrefab()
     {
         var card = Prefab<QuestRewardCard>("Card", typeof(RectTransform));
-        Set(card, "image", Child(card, "Image", typeof(Image)).GetComponent<Image>());
+        Set(card, "image", UIChild(card, "Image", typeof(Image)).GetComponent<Image>());
         Set(card, "amount", Label(card, "Amount", ""));
         Set(card, "buyButton", Button(card, "Buy"));
         return card;
@@ -116,14 +117,14 @@ public static class MapScene
     {
         var section = Prefab<ShopMenuSection>("Section", typeof(RectTransform));
         Set(section, "title", Label(section, "Title", ""));
-        Set(section, "groupPanels", Child(section, "Panels", typeof(VerticalLayoutGroup)).GetComponent<VerticalLayoutGroup>());
+        Set(section, "groupPanels", UIChild(section, "Panels", typeof(VerticalLayoutGroup)).GetComponent<VerticalLayoutGroup>());
         return section;
     }
 
     private static TraderContent TraderPrefab()
     {
         var trader = Prefab<TraderContent>("Trader", typeof(RectTransform));
-        var sellMenu = Child(trader, "SellMenu", typeof(RectTransform));
+        var sellMenu = UIChild(trader, "SellMenu", typeof(RectTransform));
         sellMenu.SetActive(false);
         Set(trader, "sellMenu", sellMenu);
         Set(trader, "openSellMenuButton", Button(trader, "Sell"));
@@ -140,7 +141,7 @@ public static class MapScene
             {
                 Box = box,
                 OpenButton = Button(section, "Open" + box),
-                Image = Child(section, "Image" + box, typeof(Image)).GetComponent<Image>(),
+                Image = UIChild(section, "Image" + box, typeof(Image)).GetComponent<Image>(),
                 Count = Label(section, "Count" + box, "0")
             });
         }
@@ -178,8 +179,8 @@ public static class MapScene
     private static CommonMenu WideMenuPrefab()
     {
         var menu = Prefab<WideMenu>("WideMenu", typeof(RectTransform));
-        Set(menu, "movablePart", (RectTransform)Child(menu, "Panel", typeof(RectTransform)).transform);
-        var fade = Child(menu, "Fade", typeof(RawImage));
+        Set(menu, "movablePart", (RectTransform)UIChild(menu, "Panel", typeof(RectTransform)).transform);
+        var fade = UIChild(menu, "Fade", typeof(RawImage));
         fade.SetActive(false);
         Set(menu, "fadeImage", fade.GetComponent<RawImage>());
         Set(menu, "buttonClose", Button(menu, "Close"));
@@ -202,15 +203,15 @@ public static class MapScene
         Set(panel, "currencySwitch", Button(panel, "Switch"));
         Set(panel, "currencySwitchLabel", Label(panel, "Currency", ""));
         Set(panel, "currencyCount", Label(panel, "Count", ""));
-        Set(panel, "currencyImage", Child(panel, "Icon", typeof(Image)).GetComponent<Image>());
+        Set(panel, "currencyImage", UIChild(panel, "Icon", typeof(Image)).GetComponent<Image>());
         return panel;
     }
 
     private static Component DiscountsPanel()
     {
         var panel = Prefab<DebugMenuDiscounts>("DebugMenuDiscounts", typeof(RectTransform));
-        var scroll = Child(panel, "Scroll", typeof(ScrollRect));
-        var logZone = Child(scroll, "Log", typeof(RectTransform));
+        var scroll = UIChild(panel, "Scroll", typeof(ScrollRect));
+        var logZone = UIChild(scroll, "Log", typeof(RectTransform));
         scroll.GetComponent<ScrollRect>().content = (RectTransform)logZone.transform;
         Set(panel, "time", Label(panel, "Time", ""));
         Set(panel, "timeleft", Label(panel, "TimeLeft", ""));
@@ -239,12 +240,12 @@ public static class MapScene
     private static Component RewardsPanel()
     {
         var panel = Prefab<DebugMenuRewards>("DebugMenuRewards", typeof(RectTransform));
-        var scroll = Child(panel, "Scroll", typeof(ScrollRect));
-        var content = Child(scroll, "Content", typeof(VerticalLayoutGroup));
+        var scroll = UIChild(panel, "Scroll", typeof(ScrollRect));
+        var content = UIChild(scroll, "Content", typeof(VerticalLayoutGroup));
         scroll.GetComponent<ScrollRect>().content = (RectTransform)content.transform;
 
         var row = Prefab<DebugMenuRewardsPanel>("Row", typeof(RectTransform));
-        Set(row, "input", Child(row, "Input", typeof(Image), typeof(InputField)).GetComponent<InputField>());
+        Set(row, "input", UIChild(row, "Input", typeof(Image), typeof(InputField)).GetComponent<InputField>());
         Set(row, "buttonPlus", Button(row, "Plus"));
         Set(row, "buttonMinus", Button(row, "Minus"));
         var chestPlace = Prefab<ChestPlace>("ChestPlace", typeof(RectTransform));
@@ -261,19 +262,19 @@ public static class MapScene
         Set(panel, "buttonAdd", Button(panel, "Add"));
         Set(panel, "buttonClose", Button(panel, "Close"));
         Set(panel, "scroll", scroll.GetComponent<ScrollRect>());
-        Set(panel, "toggleHidding", Child(panel, "NoManualOpen", typeof(Toggle)).GetComponent<Toggle>());
+        Set(panel, "toggleHidding", UIChild(panel, "NoManualOpen", typeof(Toggle)).GetComponent<Toggle>());
         return panel;
     }
 
     private static Component UpgradeUnitsPanel()
     {
         var panel = Prefab<DebugMenuUpgradeUnits>("DebugMenuUpgradeUnits", typeof(RectTransform));
-        var scroll = Child(panel, "Scroll", typeof(ScrollRect));
-        var content = Child(scroll, "Content", typeof(VerticalLayoutGroup));
+        var scroll = UIChild(panel, "Scroll", typeof(ScrollRect));
+        var content = UIChild(scroll, "Content", typeof(VerticalLayoutGroup));
         scroll.GetComponent<ScrollRect>().content = (RectTransform)content.transform;
 
         var row = Prefab<DebugMenuUnitsPanel>("Row", typeof(RectTransform));
-        Set(row, "unitImage", Child(row, "Image", typeof(Image)).GetComponent<Image>());
+        Set(row, "unitImage", UIChild(row, "Image", typeof(Image)).GetComponent<Image>());
         Set(row, "unitName", Label(row, "Name", ""));
         Set(row, "unitLvl", Label(row, "Level", ""));
         Set(row, "upgradeButton", Button(row, "Upgrade"));
@@ -305,39 +306,16 @@ public static class MapScene
         return Enumerable.Range(1, count).Select(i => Sprite.Blank(name + i, 1f, 1f)).ToList();
     }
 
-    private static T Prefab<T>(string name, params Type[] components) where T : Component
-    {
-        var go = Prefabs.Create(name);
-        foreach (Type component in components)
-            go.AddComponent(component);
-        return go.AddComponent<T>();
-    }
-
-    private static GameObject Child(Component parent, string name, params Type[] components)
-    {
-        return Child(parent.gameObject, name, components);
-    }
-
-    private static GameObject Child(GameObject parent, string name, params Type[] components)
-    {
-        var go = Prefabs.Create(name);
-        go.transform.SetParent(parent.transform, false);
-        go.AddComponent<RectTransform>();
-        foreach (Type component in components)
-            go.AddComponent(component);
-        return go;
-    }
-
     private static TextV2 Label(Component parent, string name, string text)
     {
-        var label = Child(parent, name, typeof(Text));
+        var label = UIChild(parent, name, typeof(Text));
         label.GetComponent<Text>().text = text;
         return label.AddComponent<TextV2>();
     }
 
     private static Button Button(Component parent, string name, string label = null)
     {
-        var button = Child(parent, name, typeof(Image), typeof(Button));
+        var button = UIChild(parent, name, typeof(Image), typeof(Button));
         if (label != null)
             Label(button.transform, "Label", label);
         return button.GetComponent<Button>();

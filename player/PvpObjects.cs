@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneObjects;
 
 /// <summary>
 /// The PvP prefabs that the battle scene wires: the banners, the bus presenter and the end menu.
@@ -11,8 +12,8 @@ public static class PvpObjects
         var gui = Prefabs.Create("PVPBattleGui");
         gui.AddComponent<RectTransform>();
         var component = gui.AddComponent<PVPBattleGui>();
-        var start = Child(gui, "StartBanner");
-        var result = Child(gui, "ResultBanner");
+        var start = UIChild(gui, "StartBanner");
+        var result = UIChild(gui, "ResultBanner");
         result.SetActive(false);
         SerializedFields.Set(component, "startBanner", start);
         SerializedFields.Set(component, "startText", Label(start, "Text"));
@@ -39,23 +40,15 @@ public static class PvpObjects
         menu.AddComponent<RectTransform>();
         var component = menu.AddComponent<EndPVPBattleMenu>();
         SerializedFields.Set(component, "resultText", Label(menu, "Result"));
-        var button = Child(menu, "Continue");
+        var button = UIChild(menu, "Continue");
         button.AddComponent<Image>();
         SerializedFields.Set(component, "buttonContinue", button.AddComponent<Button>());
         return component;
     }
 
-    private static GameObject Child(GameObject parent, string name)
-    {
-        var go = Prefabs.Create(name);
-        go.transform.SetParent(parent.transform, false);
-        go.AddComponent<RectTransform>();
-        return go;
-    }
-
     private static TextV2 Label(GameObject parent, string name)
     {
-        var label = Child(parent, name);
+        var label = UIChild(parent, name);
         label.AddComponent<Text>();
         return label.AddComponent<TextV2>();
     }

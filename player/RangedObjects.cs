@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneObjects;
 
 /// <summary>
 /// The ranged area's prefabs, with blank art: the bullet, its hit spark, the damage text, the
@@ -65,7 +66,7 @@ public static class RangedObjects
         smoke.transform.SetParent(root.transform, false);
         smoke.transform.localPosition = new Vector3(0, 40, -0.01f);
 
-        var healthBar = Child("HealthBar", root).AddComponent<FxHealthBar>();
+        var healthBar = PrefabChild(root, "HealthBar").AddComponent<FxHealthBar>();
         var turret = root.AddComponent<TurretBehaviour>();
         SerializedFields.Set(turret, "healthBar", healthBar);
         SerializedFields.Set(turret, "animator", animator);
@@ -87,7 +88,7 @@ public static class RangedObjects
     {
         GameObject root = Prefabs.Create("item_medkit");
 
-        GameObject container = Child("SpriteContainer", root);
+        GameObject container = PrefabChild(root, "SpriteContainer");
         var offset = container.AddComponent<ApplySpriteOffsetY>();
         GameObject sprite = WithSprite("Animator", 30, 20);
         sprite.transform.SetParent(container.transform, false);
@@ -115,13 +116,6 @@ public static class RangedObjects
         SerializedFields.Set(medkit, "spriteContainer", offset);
         SerializedFields.Set(medkit, "greenZone", zone.GetComponent<SpriteRenderer>());
         return root;
-    }
-
-    private static GameObject Child(string name, GameObject parent)
-    {
-        GameObject go = Prefabs.Create(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
     }
 
     private static GameObject WithSprite(string name, int width, int height)
