@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using static SceneObjects;
 
 /// <summary>
 /// The battle backdrop's objects and assets: the background manager with its layers, the sets' art in
@@ -120,10 +121,8 @@ public static class BackdropObjects
     {
         GameObject prefab = Prefabs.Create("fx_rain");
         var rain = prefab.AddComponent<FxRain>();
-        GameObject reflections = Prefabs.Create("reflections");
-        reflections.transform.SetParent(prefab.transform, false);
-        GameObject puddles = Prefabs.Create("puddles");
-        puddles.transform.SetParent(prefab.transform, false);
+        GameObject reflections = PrefabChild(prefab, "reflections");
+        GameObject puddles = PrefabChild(prefab, "puddles");
         SerializedFields.Set(rain, "parentForReflections", reflections.transform);
         SerializedFields.Set(rain, "puddles", puddles.AddComponent<SpriteRenderer>());
         return rain;
@@ -133,8 +132,7 @@ public static class BackdropObjects
     {
         GameObject prefab = Prefabs.Create("fx_reflections");
         var reflections = prefab.AddComponent<FxReflections>();
-        GameObject sprite = Prefabs.Create("reflection");
-        sprite.transform.SetParent(prefab.transform, false);
+        GameObject sprite = PrefabChild(prefab, "reflection");
         sprite.AddComponent<SpriteRenderer>();
         var animator = sprite.AddComponent<Animator>();
         animator.runtimeAnimatorController = new RuntimeAnimatorController(new[] { new AnimationClip("ripple", 1f) });

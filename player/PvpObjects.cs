@@ -25,8 +25,7 @@ public static class PvpObjects
     public static BusPresenter BusPresenterPrefab()
     {
         var bus = Prefabs.Create("BusPresenter");
-        var body = Prefabs.Create("Body");
-        body.transform.SetParent(bus.transform, false);
+        var body = PrefabChild(bus, "Body");
         var renderer = body.AddComponent<SpriteRenderer>();
         renderer.sprite = Sprite.Blank("bus_body", 3f, 1.5f);
         var presenter = bus.AddComponent<BusPresenter>();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using CreatureType = CreatureTemplate.CreatureType;
+using static SceneObjects;
 
 /// <summary>
 /// The units' art as Unity's asset bundle "battleunits" holds it, with blank placeholders: per
@@ -171,10 +172,8 @@ public static class UnitPrefabs
     {
         GameObject root = Prefabs.Create(name);
         root.AddComponent<AudioSource>();
-        GameObject container = Prefabs.Create("SpriteContainer");
-        container.transform.SetParent(root.transform, false);
-        GameObject sprite = Prefabs.Create("Animator");
-        sprite.transform.SetParent(container.transform, false);
+        GameObject container = PrefabChild(root, "SpriteContainer");
+        GameObject sprite = PrefabChild(container, "Animator");
         sprite.AddComponent<SpriteRenderer>().sprite = Sprite.Blank(name, 60, 100);
         var animator = sprite.AddComponent<Animator>();
         sprite.AddComponent<AnimationEventHandler>();
