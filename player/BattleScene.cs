@@ -195,7 +195,9 @@ public static class BattleScene
     private static MissionObjectsManager MissionObjectsManagerPrefab()
     {
         var manager = Prefab<MissionObjectsManager>("MissionObjectsManager");
-        Set(manager, "objectPrefabs", ScriptableObject.CreateInstance<PrefabsHolder>());
+        var objects = ScriptableObject.CreateInstance<PrefabsHolder>();
+        Set(objects, "prefabs", new List<GameObject> { EffectObjects.Van() });
+        Set(manager, "objectPrefabs", objects);
         return manager;
     }
 

@@ -164,7 +164,10 @@ public static class EffectObjects
         return drop;
     }
 
-    private static GameObject Van()
+    /// <summary>
+    /// The extra car; a mission object too.
+    /// </summary>
+    public static GameObject Van()
     {
         GameObject prefab = WithChildSprite(Prefab("van"));
         var animator = prefab.AddComponent<Animator>();

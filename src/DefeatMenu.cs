@@ -23,6 +23,7 @@ public class DefeatMenu : WindowMenu
     public void Init(bool isMissionFailureMenu)
     {
         textTitle.gameObject.SetActive(isMissionFailureMenu);
+        SoundManager.Instance.TryPlayOn<SoundsBattle>(m => m.PlayBattleLose());
         Debug.Log("DefeatMenu: mission " + GameController.Settings.Mission.Id + (isMissionFailureMenu ? " failed" : " left"));
     }
 }

@@ -17,6 +17,7 @@ public class MissionObjectsManager : MonoBehaviour
             GameObject go = Instantiate(objectPrefabs.GetPrefab(missionObject.Name), parent, false);
             go.name = missionObject.Name;
             go.transform.position = new Vector3(missionObject.X, 0, missionObject.Z);
+            Debug.Log("MissionObjectsManager: placed " + go.name + " at x " + missionObject.X + ", z " + missionObject.Z);
             if (onlyVisible)
             {
                 foreach (MonoBehaviour behaviour in go.GetComponents<MonoBehaviour>())

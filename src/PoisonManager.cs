@@ -72,6 +72,9 @@ public class PoisonManager
             poisoning.NextTime += 1;
             if (--poisoning.TicksLeft <= 0)
                 poisoned.Remove(unit);
+            var target = unit as CommonUnitBehaviour;
+            if (target != null && target.BattleUnit != null)
+                SoundManager.Instance.TryPlayOn<SoundsBattle>(m => m.PoisonDamage(target.BattleUnit.AudioSource));
             AttackManager.DoAttack(poisoning.Dealer, unit, poisoning.Damage, DamageType.Common, 0);
         }
     }

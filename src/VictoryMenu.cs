@@ -25,6 +25,8 @@ public class VictoryMenu : WindowMenu
         reward.Reward.Give();
 
         textStars.text = stars.ToString();
+        for (int i = 0; i < stars; i++)
+            SoundManager.Instance.TryPlayOn<SoundsBattle>(m => m.Star());
         textReward.text = reward.Reward.Currencies[InGameCurrencies.Coins] + " coins, " + reward.Reward.XP + " XP";
         Debug.Log("VictoryMenu: mission " + mission.Id + " won, stars " + stars + ", reward " + textReward.text +
                   (reward.IsFirstWin ? " (first win)" : ""));

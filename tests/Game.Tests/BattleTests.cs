@@ -21,7 +21,7 @@ public class BattleTests
         Assert.NotNull(battle.HumanBase);
         Assert.NotNull(battle.LeftTeam.WaterManager);
         Assert.NotNull(GameObject.Find("NeutralSpawner"));
-        Assert.NotNull(GameObject.Find("MissionObjectsHolder"));
+        Assert.Equal(new Vector3(400, 0, 40), GameObject.Find("MissionObjectsHolder/van").transform.position);
         Assert.Equal(1, MissionsStorage.Instance.LastPlayedMissionId);
         Assert.NotNull(GameObject.Find(PanelPath + "h_naked"));
 
@@ -56,6 +56,20 @@ public class BattleTests
         Assert.True(BattleRun.RunUntil(() => battle.CooldownManager.IsReady(CreatureType.h_naked), 5));
         InputLines.Click(PanelPath + "h_naked");
         Assert.Equal(2, battle.UnitRegister.LeftUnits.Count(u => u.CreatureType == CreatureType.h_naked));
+    }
+
+    [Fact]
+    public void EnergyDrinkShortensTheHireCooldown()
+    {
+        GameController battle = BattleRun.Start("--mission", "1");
+        BuffManager.Instance.AddBuffToStorage(BuffManager.Type.EnergyDrink, 1);
+        battle.LeftTeam.WaterManager.AddWater(50);
+        Assert.True(BattleRun.RunUntil(() => battle.CooldownManager.IsReady(CreatureType.h_naked), 2));
+        InputLines.Click(PanelPath + "h_naked");
+        InputLines.Click("CanvasHUD/BuffPanel/EnergyDrink");
+        Assert.False(battle.CooldownManager.IsReady(CreatureType.h_naked));
+        float cooldown = UnitsManager.Instance.GetCreature(CreatureType.h_naked).Cooldown;
+        Assert.True(BattleRun.RunUntil(() => battle.CooldownManager.IsReady(CreatureType.h_naked), cooldown * 0.6f));
     }
 
     [Fact]

@@ -67,16 +67,34 @@ public class ZombiesTests
         Assert.Equal(cop.Max - 50 + BattleParams.Instance.AlienCopRestoreHP, cop.Current);
         Until(() => Count(T.z_egg) == 1 && egg.IsDead, 10);
         Until(() => puke.IsPlayingClip(puke.GetClip(ClipData.HashSpecial)), 2);
+    }
 
-        Tpl(T.z_rotten).Shield = 20;
-        var near = Z<ZombieBehaviour>(T.z_rotten, 39.1f, 60).Creature.HealthPoints;
-        var far = Z<ZombieBehaviour>(T.z_rotten, 161.5f, 60).Creature.HealthPoints;
-        Tpl(T.z_rotten).Shield = 0;
-        near.Subtract(20);
-        far.Subtract(20);
+    [Fact]
+    public void ShielderRefillsTheSpentShieldsOfAlliesInRange()
+    {
+        Battle();
+        var near = Z<ZombieBehaviour>(T.z_heavyGuard, 39.1f, 60).Creature.HealthPoints;
+        var far = Z<ZombieBehaviour>(T.z_heavyGuard, 161.5f, 60).Creature.HealthPoints;
+        near.Subtract(near.ShieldMax);
+        far.Subtract(far.ShieldMax);
         Z<ShielderBehaviour>(T.z_shielder, 100, 60, 100);
-        Until(() => near.ShieldCurrent == 20, 10);
-        Assert.True(far.ShieldCurrent == 0);
+        Until(() => near.ShieldCurrent == near.ShieldMax, 10);
+        Assert.True(far.ShieldCurrent == 0 && near.ShieldMax > 0);
+    }
+
+    [Fact]
+    public void BarrelBlastPushesAndFreezesTheZombiesItHits()
+    {
+        Battle();
+        b.LeftTeam.Spawner.SpawnAction(T.item_red_barrel, new Vector3(100, 0, 40), true);
+        Until(() => b.UnitRegister.Units.OfType<BarrelBehaviour>().Any(), 2);
+        var heavy = Z<ZombieBehaviour>(T.z_heavyGuard, 130);
+        float x = heavy.XYZ.x;
+        Kill(b.UnitRegister.Units.OfType<BarrelBehaviour>().Single());
+        Assert.True(heavy.IsFrozen);
+        Run(PushManager.PushTime + 0.02f);
+        Assert.Equal(Tpl(T.item_red_barrel).PushInfo.Common, heavy.XYZ.x - x, 0);
+        Assert.False(heavy.IsFrozen);
     }
 
     [Fact]
@@ -224,6 +242,7 @@ public class ZombiesTests
         Battle();
         var zombie = Z<ZombieBehaviour>(T.z_heavyGuard, 150);
         var hp = zombie.Creature.HealthPoints;
+        hp.Subtract(hp.ShieldMax);
         HumanSpawner.Instance.SpawnAction(T.item_red_barrel, new Vector3(150, 0, 40), true);
         Until(() => Object.FindObjectOfType<BarrelBehaviour>(), 2);
         int impact = hp.Max - hp.Current;
