@@ -33,11 +33,12 @@ public class UnitsManager : ISaveable
     }
 
     /// <summary>
-    /// The templates of the units the player can hire, owned or not.
+    /// The templates of the units the player can hire, owned or not: human persons and the items with
+    /// a hire cost.
     /// </summary>
     public List<CreatureTemplate> AvailableUnits
     {
-        get { return Templates.Values.Where(t => IsHumanPerson(t.UnitId)).ToList(); }
+        get { return Templates.Values.Where(t => IsHumanPerson(t.UnitId) || IsHumanItem(t.UnitId) && t.Cost > 0).ToList(); }
     }
 
     public List<CreatureTemplate> UnitsCanBeBoughtForInGameCurrency

@@ -44,6 +44,11 @@ public class WeeklyEventMenu : WideMenu
         WeeklyEventManager.Instance.EventData.TimerUpdated -= OnTimerUpdated;
     }
 
+    private void OnDestroy()
+    {
+        WeeklyEventManager.Instance.EventData.TimerUpdated -= OnTimerUpdated;
+    }
+
     private void OnTimerUpdated(TimeSpan timeLeft)
     {
         timerText.text = TimeUtils.GetFormatTimerTextHMS(timeLeft);

@@ -350,6 +350,18 @@ public class MetaTests : IDisposable
     }
 
     [Fact]
+    public void DebugUpgradeItemRowRaisesTheItemLevelUpToItsMaximum()
+    {
+        StartMap();
+        var panel = ShowPanel("DebugMenuUpgradeUnits");
+        var row = panel.GetComponentsInChildren<DebugMenuUnitsPanel>().Single(r => Text(r.gameObject, "Name") == "item_turret");
+        for (int i = 0; i < 4; i++)
+            row.transform.Find("Upgrade").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(3, BattleItemUpgradeManager.Instance.GetCurrentLevel(CreatureTemplate.CreatureType.item_turret));
+        Assert.Equal("3", Text(row.gameObject, "Level"));
+    }
+
+    [Fact]
     public void WideMenuSlidesUpWithItsFadeAndItsCloseButtonClosesIt()
     {
         StartMap();
