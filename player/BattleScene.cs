@@ -16,8 +16,6 @@ public static class BattleScene
 {
     public const int DefaultMissionId = 1;
 
-    private static PlayerOptions appliedOptions;
-
     public static void Build()
     {
         ApplyOptions(Scenes.Options);
@@ -111,16 +109,15 @@ public static class BattleScene
     }
 
     /// <summary>
-    /// The command line chooses the first battle of a run only; a battle loaded later (a restart, the
-    /// event menu's play) keeps the settings its loader set.
+    /// The command line chooses a battle that nothing in the game has set up (no mission set); a
+    /// battle set up by the game (a restart, the event menu's play) keeps its settings.
     /// </summary>
     private static void ApplyOptions(PlayerOptions options)
     {
-        if (ReferenceEquals(appliedOptions, options) || options.Scene != "Battle")
+        GameController.GameControllerSettings settings = GameController.Settings;
+        if (settings.Mission != null)
             return;
 
-        appliedOptions = options;
-        GameController.GameControllerSettings settings = GameController.Settings;
         settings.Mode = options.PvP ? GameController.Mode.PvP : GameController.Mode.Campaign;
         int missionId = options.Mission ?? (options.Event ? WeeklyEventManager.Instance.EventData.MissionID : DefaultMissionId);
         settings.Mission = MissionsStorage.Instance.GetMission(missionId);

@@ -21,6 +21,8 @@ public static class Scenes
         Application.SetPlatform(options.Platform);
         Engine.Trace = options.Trace;
         Game.IsProduction = !options.Development;
+        // A new run: no battle set up yet.
+        GameController.Settings.Mission = null;
         if (options.Seed.HasValue)
             Random.InitState(options.Seed.Value);
 
