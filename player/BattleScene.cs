@@ -8,7 +8,7 @@ using static SceneObjects;
 /// <summary>
 /// The "Battle" scene: GameController with its serialized fields and placeholder prefabs, the
 /// cameras, the HUD (units panel, bars, boost panel, menus) and the battle's objects. The options
-/// choose the battle: `--mission N` (default 1), `--event` (the weekly event's mission), `--pvp`.
+/// choose the battle: `--mission N` (default 1), `--event` (the weekly event's mission), `--pvp [room]`.
 /// The units panel's buttons are at "CanvasHUD/CanvasHudBattle/UnitsPanel/TYPE" (e.g. h_naked); the
 /// shown menus at "CanvasHUD/Menus/MENU/BUTTON".
 /// </summary>
@@ -121,7 +121,9 @@ public static class BattleScene
         settings.Mode = options.PvP ? GameController.Mode.PvP : GameController.Mode.Campaign;
         int missionId = options.Mission ?? (options.Event ? WeeklyEventManager.Instance.EventData.MissionID : DefaultMissionId);
         settings.Mission = MissionsStorage.Instance.GetMission(missionId);
-        if (options.PvP)
+        if (options.PvPRoom)
+            settings.PVPSettings = PVPManager.Instance.CreateRoomFightSettings();
+        else if (options.PvP)
             settings.PVPSettings = PVPManager.Instance.CreateUserFightSettings();
     }
 

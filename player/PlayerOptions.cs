@@ -8,13 +8,18 @@ using UnityEngine;
 public class PlayerOptions
 {
     public const string Usage =
-        "usage: player SCENE [--mission N] [--pvp] [--event] [--seed N] [--platform android|ios|editor|linux] [--time SECONDS] [--trace] [--development]";
+        "usage: player SCENE [--mission N] [--pvp [room]] [--event] [--seed N] [--platform android|ios|editor|linux] [--time SECONDS] [--trace] [--development]";
 
     public string Scene { get; private set; }
 
     public int? Mission { get; private set; }
 
     public bool PvP { get; private set; }
+
+    /// <summary>
+    /// A PvP room fight (every enemy of the room in turn) rather than one enemy.
+    /// </summary>
+    public bool PvPRoom { get; private set; }
 
     public bool Event { get; private set; }
 
@@ -49,6 +54,11 @@ public class PlayerOptions
                     break;
                 case "--pvp":
                     options.PvP = true;
+                    if (i + 1 < args.Length && args[i + 1] == "room")
+                    {
+                        options.PvPRoom = true;
+                        i++;
+                    }
                     break;
                 case "--event":
                     options.Event = true;

@@ -89,17 +89,17 @@ public class MetaPvpTests
     [Fact]
     public void ARoomFightsItsEnemiesInTurnAndEndsAtTheEndMenu()
     {
-        StartPvp();
-        GameController.Settings.PVPSettings = PVPManager.Instance.CreateRoomFightSettings();
-        SceneSwitcher.Instance.ReloadScene();
+        Scenes.Start(PlayerOptions.Parse(new[] { "Battle", "--pvp", "room", "--seed", "1" }));
         InputLines.RunFrames(0.5f);
+        var first = GameController.Instance;
         Assert.Equal("u_1001", GameController.Settings.PVPSettings.CurrentEnemy.UserId);
 
         // The first battle won: the next enemy comes after a fade and a reload.
         EmptyTeam(UnitTeam.Right);
         InputLines.RunFrames(5f);
         var settings = GameController.Settings.PVPSettings;
-        Assert.Equal(1, settings.CurrentBattleNumber);
+        Assert.NotSame(first, GameController.Instance);
+        Assert.Equal("u_1002", settings.CurrentEnemy.UserId);
         Assert.Equal(new[] { "u_1001" }, settings.WonBattles);
         Assert.False(MenuManager.Instance.IsShown<EndPVPBattleMenu>());
 
