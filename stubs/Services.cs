@@ -97,7 +97,8 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static event Action quitting;
         public static RuntimePlatform platform => currentPlatform;
-        public static bool isEditor => false;
+        public static bool isEditor => currentPlatform == RuntimePlatform.OSXEditor || currentPlatform == RuntimePlatform.WindowsEditor ||
+            currentPlatform == RuntimePlatform.LinuxEditor;
         public static bool isMobilePlatform => currentPlatform == RuntimePlatform.Android || currentPlatform == RuntimePlatform.IPhonePlayer;
         public static string persistentDataPath => persistentPath ?? Path.Combine(Directory.GetCurrentDirectory(), "save");
         public static string dataPath => Directory.GetCurrentDirectory();
