@@ -8,7 +8,7 @@ using UnityEngine;
 public class PlayerOptions
 {
     public const string Usage =
-        "usage: player SCENE [--mission N] [--pvp [room]] [--event] [--seed N] [--platform android|ios|editor|linux] [--time SECONDS] [--trace] [--development]";
+        "usage: player SCENE [--mission N] [--pvp [room]] [--event] [--seed N] [--platform android|ios|editor|linux] [--sign-in NAME] [--time SECONDS] [--trace] [--development]";
 
     public string Scene { get; private set; }
 
@@ -26,6 +26,11 @@ public class PlayerOptions
     public int? Seed { get; private set; }
 
     public RuntimePlatform Platform { get; private set; }
+
+    /// <summary>
+    /// The Google Play Games / Game Center account signed in on the device, or null for none.
+    /// </summary>
+    public string Account { get; private set; }
 
     /// <summary>
     /// Whether the engine prints what it plays, makes and destroys.
@@ -77,6 +82,9 @@ public class PlayerOptions
                     break;
                 case "--platform":
                     options.Platform = ParsePlatform(Value(args, ++i));
+                    break;
+                case "--sign-in":
+                    options.Account = Value(args, ++i);
                     break;
                 default:
                     if (args[i].StartsWith("--") || options.Scene != null)

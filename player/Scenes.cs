@@ -25,6 +25,8 @@ public static class Scenes
         GameController.Settings.Mission = null;
         if (options.Seed.HasValue)
             Random.InitState(options.Seed.Value);
+        if (options.Account != null)
+            PlayGamesPlatform.SignIn(options.Account, options.Account);
 
         SceneManager.RegisterBuilder("Battle", BattleScene.Build);
         SceneManager.RegisterBuilder("Map", MapScene.Build);

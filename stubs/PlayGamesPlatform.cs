@@ -1,5 +1,5 @@
 // Stand-in for the Google Play Games plug-in and Game Center: the signed-in account (none unless a
-// test signs in) and its achievements as percents.
+// test or the player's --sign-in signs in) and its achievements as percents.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// Stands in for the Google Play Games plug-in and Game Center: the account the player has signed
 /// in with on the device, and that account's achievements as percents. No account is signed in
-/// unless a test calls SignIn.
+/// unless a test or the player's --sign-in calls SignIn.
 /// </summary>
 public static class PlayGamesPlatform
 {
