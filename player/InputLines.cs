@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -80,7 +81,7 @@ public class InputLines
 
     public static void Click(string path)
     {
-        GameObject target = GameObject.Find(path);
+        GameObject target = Find(path);
         if (target == null)
         {
             Debug.LogWarning("Player: click " + path + ": no active object there");
@@ -91,6 +92,31 @@ public class InputLines
         var toggle = target.GetComponent<Toggle>();
         bool clicked = button != null ? button.Click() : toggle != null && toggle.Click();
         Debug.Log("Player: click " + path + (clicked ? "" : ": refused (not interactable)"));
+    }
+
+    /// <summary>
+    /// The active object at a path, as GameObject.Find takes it; a part NAME[N] takes the Nth (from 1)
+    /// of the objects of that name that the path reaches there.
+    /// </summary>
+    public static GameObject Find(string path)
+    {
+        if (!path.Contains("["))
+            return GameObject.Find(path);
+
+        IEnumerable<Transform> found = null;
+        foreach (string part in path.Trim('/').Split('/'))
+        {
+            string name = part;
+            int n = 0;
+            int open = part.LastIndexOf('[');
+            if (open > 0 && part.EndsWith("]") && int.TryParse(part.Substring(open + 1, part.Length - open - 2), out n))
+                name = part.Substring(0, open);
+            found = (found == null ? UnityEngine.Object.FindObjectsOfType<Transform>() : found.SelectMany(t => t.Cast<Transform>()))
+                .Where(t => t.gameObject.activeSelf && t.name == name).ToList();
+            if (n > 0)
+                found = found.Skip(n - 1).Take(1);
+        }
+        return found.Select(t => t.gameObject).FirstOrDefault();
     }
 
     /// <summary>
