@@ -532,6 +532,7 @@ namespace UnityEngine
                 go.tr.parentT.children.Remove(go.tr);
             else
                 RemoveRoot(go);
+            Engine.TraceLog("destroy " + go.name);
             foreach (GameObject g in all)
             {
                 g.isLive = false;

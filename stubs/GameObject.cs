@@ -19,15 +19,16 @@ namespace UnityEngine
         internal bool activeSelfFlag = true, isAsset, isLive, dontDestroy, destroying;
         private string tagName = "Untagged";
 
-        public GameObject() : this("New Game Object", false)
+        public GameObject() : this("New Game Object")
         {
         }
 
         public GameObject(string name) : this(name, false)
         {
+            Engine.TraceLog("new " + name);
         }
 
-        public GameObject(string name, params Type[] components) : this(name, false)
+        public GameObject(string name, params Type[] components) : this(name)
         {
             foreach (Type t in components)
                 AddComponent(t);

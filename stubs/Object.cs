@@ -40,8 +40,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t = 0f)
         {
-            if (Engine.Trace && obj is GameObject)
-                Engine.TraceLog("destroy " + obj.name);
             Life.ScheduleDestroy(obj, t);
         }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => Life.DestroyNow(obj, true);
