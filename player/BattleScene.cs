@@ -8,15 +8,13 @@ using static SceneObjects;
 /// <summary>
 /// The "Battle" scene: GameController with its serialized fields and placeholder prefabs, the
 /// cameras, the HUD (units panel, bars, boost panel, menus) and the battle's objects. The options
-/// choose the battle: `--mission N` (default 1), `--event` (the weekly event's mission), `--pvp`.
+/// choose the battle: `--mission N` (default 1), `--event` (the weekly event's mission), `--pvp [room]`.
 /// The units panel's buttons are at "CanvasHUD/CanvasHudBattle/UnitsPanel/TYPE" (e.g. h_naked); the
 /// shown menus at "CanvasHUD/Menus/MENU/BUTTON".
 /// </summary>
 public static class BattleScene
 {
     public const int DefaultMissionId = 1;
-
-    private static PlayerOptions appliedOptions;
 
     public static void Build()
     {
@@ -111,20 +109,21 @@ public static class BattleScene
     }
 
     /// <summary>
-    /// The command line chooses the first battle of a run only; a battle loaded later (a restart, the
-    /// event menu's play) keeps the settings its loader set.
+    /// The command line chooses a battle that nothing in the game has set up (no mission set); a
+    /// battle set up by the game (a restart, the event menu's play) keeps its settings.
     /// </summary>
     private static void ApplyOptions(PlayerOptions options)
     {
-        if (ReferenceEquals(appliedOptions, options) || options.Scene != "Battle")
+        GameController.GameControllerSettings settings = GameController.Settings;
+        if (settings.Mission != null)
             return;
 
-        appliedOptions = options;
-        GameController.GameControllerSettings settings = GameController.Settings;
         settings.Mode = options.PvP ? GameController.Mode.PvP : GameController.Mode.Campaign;
         int missionId = options.Mission ?? (options.Event ? WeeklyEventManager.Instance.EventData.MissionID : DefaultMissionId);
         settings.Mission = MissionsStorage.Instance.GetMission(missionId);
-        if (options.PvP)
+        if (options.PvPRoom)
+            settings.PVPSettings = PVPManager.Instance.CreateRoomFightSettings();
+        else if (options.PvP)
             settings.PVPSettings = PVPManager.Instance.CreateUserFightSettings();
     }
 

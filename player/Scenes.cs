@@ -21,8 +21,12 @@ public static class Scenes
         Application.SetPlatform(options.Platform);
         Engine.Trace = options.Trace;
         Game.IsProduction = !options.Development;
+        // A new run: no battle set up yet.
+        GameController.Settings.Mission = null;
         if (options.Seed.HasValue)
             Random.InitState(options.Seed.Value);
+        if (options.Account != null)
+            PlayGamesPlatform.SignIn(options.Account, options.Account);
 
         SceneManager.RegisterBuilder("Battle", BattleScene.Build);
         SceneManager.RegisterBuilder("Map", MapScene.Build);
