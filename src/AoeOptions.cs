@@ -32,7 +32,7 @@ public class AoeOptions<TEnum>
 		/// With mustHave, a missing or wrong-typed option throws; without it, x keeps defaultValue
 		/// and false is returned.
 		/// </summary>
-		public bool TryGetOption<T>(TEnum option, out T x, T defaultValue, bool mustHave = true)
+		public bool TryGetOption<T>(TEnum option, out T x, T defaultValue, bool mustHave = false)
 		{
 			x = defaultValue;
 			object value;

@@ -20,7 +20,7 @@ public class AoeTemplate
             Created = true;
             
             bool shouldTrackUnits;
-            // Tracking defaults to true, but mustHave is on, so the option must still be present.
+            // Tracking defaults to true when the option is missing.
             options.TryGetOption(Aoe.TemplateOption.TrackingUnits, out shouldTrackUnits, true);
             if (shouldTrackUnits)
             {

@@ -237,6 +237,8 @@ public class AssistantPackShopMenu : WindowMenu
 
 		spawnedValuePack = Instantiate(needContent.Content);
 		spawnedValuePack.transform.SetParent(valuePackContentHolder.transform, false);
+		// The holder is hidden after a bought value pack, so it is shown again for a new one.
+		valuePackContentHolder.gameObject.SetActive(true);
 	}
 
 	private void SpawnPromoContent()
@@ -508,9 +510,11 @@ public class AssistantPackShopMenu : WindowMenu
 		contentGroup.enabled = true;
 		contentLayoutElement.preferredWidth = -1;
 		contentLayoutElement.preferredHeight = -1;
-		// Only the promo flag is reset here, even when a value pack is hidden, so requireValuePack
-		// keeps its old value afterwards.
-		requireContentType = AssistantPackShopContent.ContentType.none;
+		// Only the flag of the hidden holder is reset, so the other offer can still be hidden.
+		if (contentHolder == valuePackContentHolder)
+			requireValuePack = AssistantPackShopContent.ContentType.none;
+		else
+			requireContentType = AssistantPackShopContent.ContentType.none;
 		contentHolder.gameObject.SetActive(false);
 		// Alpha goes back to 1 only after the holder is inactive, so the holder never flashes
 		// visible before it is shown again.

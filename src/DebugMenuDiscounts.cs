@@ -150,9 +150,11 @@ public class DebugMenuDiscounts : MonoBehaviour
         TimeSpan skipTime = TimeSpan.Zero;
         if (DiscountsManager.Instance.CurrentDiscount == null)
         {
-            // With no active discount, skip jumps straight to the end of the cooldown; otherwise
-            // it jumps to the end of the running discount.
+            // With no active discount, skip jumps straight to the end of the cooldown, if it is still
+            // ahead; otherwise it jumps to the end of the running discount.
             skipTime = DiscountsManager.Instance.CooldownCompleteDate.Value - DiscountsManager.Instance.Now;
+            if (skipTime < TimeSpan.Zero)
+                skipTime = TimeSpan.Zero;
         }
         else
         {

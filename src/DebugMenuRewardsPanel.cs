@@ -50,7 +50,7 @@ public class DebugMenuRewardsPanel : MonoBehaviour
         q.Resolve(DropManager.RandomSeed.Common, null);
         List<QuestReward> chestContents = QuestRewardSplit.Split(q);
 
-        chestPlace.AllChestsOpened += () => StartCoroutine(AllOpened(chestPlace));
+        chestPlace.AllChestsOpened += () => chestPlace.StartCoroutine(AllOpened(chestPlace));
 
         chestPlace.Prepare();
         // Auto-open mode skips chest movement and manual opening.

@@ -164,6 +164,7 @@ public class DiscountsManager : CommonReader, Discount.IManager, ISaveable
     public void CleanupBeforeOnLoad()
     {
         CurrentDiscount = null;
+        CurrentValuePack = null;
         ShowedDiscountsIds_All = null;
         ShowedDiscountsIds_CurrentIteration = null;
         CooldownCompleteDate = null;

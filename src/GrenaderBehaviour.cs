@@ -207,6 +207,8 @@ public class GrenaderBehaviour : HumanBehaviour
     {
         if (GameController.Instance!=null)
             GameController.Instance.BattleEnded -= OnBattleEnded;
+        if (GameController.Instance != null && GameController.Instance.PVPBattleGui != null)
+            GameController.Instance.PVPBattleGui.BlockedSet -= OnPvpBlockSet;
  
     }
 }

@@ -99,7 +99,9 @@ public class HumanBehaviour : CommonHumanBehaviour
                 {
                     yield return routine3.Current;
                 }
-                CustomMainLoopAction = null;
+                // An action queued by the ending one is kept for the next pass.
+                if (CustomMainLoopAction == routine3)
+                    CustomMainLoopAction = null;
             }
             else
             {

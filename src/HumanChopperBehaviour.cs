@@ -249,6 +249,8 @@ public class HumanChopperBehaviour : HumanBehaviour
         if (GameController.Instance != null)
         {
             GameController.Instance.BattleEnded -= OnBattleEnded;
+            if (GameController.Instance.PVPBattleGui != null)
+                GameController.Instance.PVPBattleGui.BlockedSet -= OnPvpBlockSet;
         }
     }
 }

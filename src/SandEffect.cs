@@ -147,6 +147,8 @@ public class SandEffect : IDisposable
             UnityEngine.Object.Destroy(material);
         }
         materials.Clear();
+        UnityEngine.Object.Destroy(sprite);
+        UnityEngine.Object.Destroy(texture);
     }
     
     private void SetupNextStormTime()

@@ -42,6 +42,10 @@ public class SawBehaviour : HumanBehaviour
     {
         base.ClipChangingCallback(clip);
 
+        // Clip changes can arrive during base init, before the sound controller exists.
+        if (sawSoundController == null)
+            return;
+
         if(clip == clipSpecialStart)
         {
             sawSoundController.SawStart();

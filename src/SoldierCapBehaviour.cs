@@ -62,7 +62,7 @@ public class SoldierCapBehaviour : HumanRangeBehaviour
 		foreach (var u in units)
 		{
 			var humanBeh = u as CommonHumanBehaviour;
-			if (humanBeh != null && humanBeh != this)
+			if (humanBeh != null && !humanBeh.IsDead && humanBeh != this)
 			{
 				humanBeh.Randomizer.ChangeCurrentBonus(UnitRandomizer.Bonus.Elite);
 				humanBeh.Randomizer.UpdateVisualBonusEffect();

@@ -60,9 +60,9 @@ using System.Collections.Generic;
 
         private WeeklyEventBarricadeLevel GetCurrentLevelData()
         {
-            // currentLevel starts at 1 and is used as an index directly; levels past the end reuse
+            // currentLevel starts at 1, so level 1 is the first entry; levels past the end reuse
             // the last entry. With no levels this throws.
-            return this.levels[this.currentLevel >= this.levels.Count ? this.levels.Count - 1 : this.currentLevel];
+            return this.levels[this.currentLevel >= this.levels.Count ? this.levels.Count - 1 : this.currentLevel - 1];
         }
 
         public string GetWave()

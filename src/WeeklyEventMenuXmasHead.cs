@@ -66,9 +66,9 @@ public class WeeklyEventMenuXmasHead : MonoBehaviour
 
         foreach (var item in PersonalWeeklyEventRewardsMgr.Instance.Rewards[WeeklyEventManager.EventTypes.Xmas])
         {
-            // Advances past every stage whose threshold is already below the remembered total,
+            // Advances past every stage whose threshold the remembered total has already reached,
             // stopping at the last stage so a finished track still has a valid goal.
-            if (item.Key < WeeklyEventManager.Instance.RememberedTotal && currentStage < PersonalWeeklyEventRewardsMgr.Instance.Rewards[WeeklyEventManager.EventTypes.Xmas].Count-1)
+            if (item.Key <= WeeklyEventManager.Instance.RememberedTotal && currentStage < PersonalWeeklyEventRewardsMgr.Instance.Rewards[WeeklyEventManager.EventTypes.Xmas].Count-1)
             {
                 currentStage++;
                 personalGoalText.text = string.Format("{0}: {1}", LocalizationManager.Instance.Get("weeklyevent.menu.globalEventGoal"),
@@ -95,6 +95,7 @@ public class WeeklyEventMenuXmasHead : MonoBehaviour
         {
             RefreshBarFiller(i);
             boxCounter.text = i.ToString();
+            WeeklyEventManager.Instance.RememberedTotal = i;
            
             var time = 0f;
 
@@ -117,9 +118,9 @@ public class WeeklyEventMenuXmasHead : MonoBehaviour
 
             yield return new WaitForSeconds(time);
         }
-        // Saved only after the loop completes; if the object is disabled mid-fill the coroutine
-        // stops and the same range replays next time.
-        WeeklyEventManager.Instance.RememberedTotal = WeeklyEventManager.Instance.Me.Total.Value;
+        // Each counted point is remembered at once, so a fill stopped by disabling resumes from
+        // there next time; a total that came in during the fill is counted on the next one.
+        WeeklyEventManager.Instance.RememberedTotal = stop;
     }
 
     private void OnDisable()
@@ -149,9 +150,9 @@ public class WeeklyEventMenuXmasHead : MonoBehaviour
         if (barFiller.localPosition.x > 320)
             barFiller.localPosition = new Vector3(320, 0f, 0f);
 
-        // Fires when the count reaches the stage threshold; the stage then advances so each reward
-        // is given once per pass.
-        if (fact >= maxStublenitsa)
+        // Fires when the count reaches the stage threshold, but not on the remembered total, whose
+        // rewards were given before; the stage then advances so each reward is given once.
+        if (fact == maxStublenitsa && x > WeeklyEventManager.Instance.RememberedTotal)
         {
             var giveMe = PersonalWeeklyEventRewardsMgr.Instance.Rewards[WeeklyEventManager.EventTypes.Xmas].ElementAt(currentStage).Value;
 
@@ -173,8 +174,7 @@ public class WeeklyEventMenuXmasHead : MonoBehaviour
             catch (InvalidOperationException)
             { }
 
-            // On the last stage the range stays put, so later counts keep meeting the threshold
-            // check.
+            // On the last stage the range stays put; later counts pass the threshold and pay nothing.
             if (currentStage < PersonalWeeklyEventRewardsMgr.Instance.Rewards[WeeklyEventManager.EventTypes.Xmas].Count - 1)
             {
                 currentStage++;

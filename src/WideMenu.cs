@@ -67,6 +67,8 @@ public class WideMenu : CommonMenu
         // The open sound is reused on hide.
         SoundManager.Instance.TryPlayOn<SoundsCommon>(m => m.MenuShow());
 
+        // A show slide still running is completed first, so its resting target is kept.
+        DOTween.Kill(movablePart, true);
         var target = movablePart.localPosition;
 
         var endPosition = target;

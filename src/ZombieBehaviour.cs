@@ -447,15 +447,15 @@ public class ZombieBehaviour : CommonUnitBehaviour
     }
 
     /// <summary>
-    /// First strips the target's shield, but only when this unit has a shield, then deals the
-    /// target's remaining health as explosion damage.
+    /// First strips the target's shield, when it has one, then deals the target's remaining
+    /// health as explosion damage.
     /// </summary>
     protected void MakeFatalDamage(CommonUnitBehaviour target)
     {
         DamageType dtype = DamageType.Explosion;
         // The shield value is read before any damage is dealt.
         var shieldDamage = target.Creature.HealthPoints.ShieldCurrent;
-        if (Creature.HealthPoints.ShieldCurrent > 0)
+        if (shieldDamage > 0)
         {
             AttackManager.DoAttack(this, target, shieldDamage, dtype, Targeter.MoveDirectionX);
         }

@@ -118,9 +118,16 @@ public class MetaTests : IDisposable
     [Fact]
     public void TheStoreAnswersUnpaidAndAPaidOfferCollapses()
     {
-        StartMap();
+        var now = StartMap();
+        var manager = DiscountsManager.Instance;
+        RankStorage.Instance.AddXP(250);
+        var save = new MemorySave();
+        manager.OnSave(save, save);
+        Load(manager, save);
+        manager.ProcessValuePack();
         var menu = PresentShop(AssistantPackShopMenu.OpenState.PromoContent);
         const string buy = Content + "ContentHolder(Clone)/Offer_starterPack(Clone)/Buy";
+        const string valuePack = Content + "ContentHolder(Clone)/Offer_valuePack(Clone)";
 
         Click(buy);
         Assert.False(Shop.Instance.IsShopBundleBought(Shop.ShopBundleType.Starter));
@@ -128,13 +135,24 @@ public class MetaTests : IDisposable
         Assert.Equal(0, Billing.StoreService.Instance.BoughtIAPCount);
         Assert.True(menu.IsContentVisible);
 
+        // A bought value pack hides its own offer only, and a later pack shows again.
+        AppStore.PayForTest("valuepack_1");
+        Click(valuePack + "/Buy");
+        InputLines.RunFrames(1f);
         AppStore.PayForTest("bundle_starter");
         Click(buy);
         InputLines.RunFrames(1f);
         Assert.True(Shop.Instance.IsShopBundleBought(Shop.ShopBundleType.Starter));
-        Assert.Equal(1000, Money(InGameCurrencies.Coins));
+        Assert.Equal(2000, Money(InGameCurrencies.Coins));
         Assert.False(menu.IsContentVisible);
         Assert.False(menu.IsLocked);
+
+        Click("AssistantPackShopMenu/Close");
+        Local.DebugDiscountsTime = now + TimeSpan.FromDays(2);
+        manager.ProcessValuePack();
+        Assert.NotNull(manager.CurrentValuePack);
+        PresentShop(AssistantPackShopMenu.OpenState.ValuePack);
+        Assert.True(GameObject.Find("CanvasHUD/Menus/" + valuePack).activeInHierarchy);
     }
 
     [Theory]
@@ -212,6 +230,12 @@ public class MetaTests : IDisposable
         manager.ProcessValuePack();
         Assert.Equal(Shop.ShopBundleType.ValuePack1, Shop.Instance.ActiveValuePack);
         Assert.Equal(now, manager.LastValuePackDiscountStarted);
+
+        // Another profile's save with no pack leaves none active.
+        Load(manager, new MemorySave());
+        Assert.Null(manager.CurrentValuePack);
+        Load(manager, save);
+        manager.ProcessValuePack();
 
         // A purchase after the pack started skips the next pack and starts its cooldown.
         Local.DebugDiscountsTime = now + TimeSpan.FromHours(1);
@@ -376,6 +400,14 @@ public class MetaTests : IDisposable
         Assert.False(MenuManager.Instance.IsShown<WideMenu>());
         InputLines.RunFrames(0.5f);
         Assert.False(panel.gameObject.activeInHierarchy);
+        Assert.Equal(0f, panel.localPosition.y, 1);
+
+        // Closed mid-slide, it still rests at its place on the next show.
+        InputLines.Show("WideMenu");
+        Click("WideMenu/Close");
+        InputLines.RunFrames(0.5f);
+        InputLines.Show("WideMenu");
+        InputLines.RunFrames(0.5f);
         Assert.Equal(0f, panel.localPosition.y, 1);
     }
 }

@@ -154,15 +154,40 @@ public class ServicesEventTests
         WeeklyEventManager.Instance.RememberedTotal = 0;
         GameServer.PostEventScore(27, "device", "Me", new[] { "h_cop" }, 30, json => { });
         int coins = MoneyManager.Instance.CurrencyAmount(InGameCurrencies.Coins);
+        int prem = MoneyManager.Instance.CurrencyAmount(InGameCurrencies.Prem);
 
+        // Closed after paying the first stage, it goes on from there when shown again.
         InputLines.Show("WeeklyEventMenu");
-        InputLines.RunFrames(4f);
+        InputLines.RunFrames(1.5f);
+        Reopen(4f);
 
         var bar = GameObject.Find("WeeklyEventMenu/Panel/XmasHead/BarFiller");
         Assert.Equal(320f * (30 - 10) / (50 - 10), bar.transform.localPosition.x);
         Assert.Equal(coins + 30, MoneyManager.Instance.CurrencyAmount(InGameCurrencies.Coins));
         Assert.Equal(30, WeeklyEventManager.Instance.RememberedTotal);
+
+        // A total that comes in during a fill counts next time; past the last stage, or from a
+        // remembered total on a paid threshold, no stage pays twice.
+        GameServer.PostEventScore(27, "device", "Me", new[] { "h_cop" }, 72, json => { });
+        Reopen(1f);
+        Reopen(6f);
+        WeeklyEventManager.Instance.RememberedTotal = 100;
+        Reopen(1f);
+        Assert.Equal(prem + 10, MoneyManager.Instance.CurrencyAmount(InGameCurrencies.Prem));
+        WeeklyEventManager.Instance.RememberedTotal = 10;
+        Reopen(8f);
+        Assert.Equal(coins + 30, MoneyManager.Instance.CurrencyAmount(InGameCurrencies.Coins));
+        Assert.Equal(prem + 20, MoneyManager.Instance.CurrencyAmount(InGameCurrencies.Prem));
+        Assert.Equal(102, WeeklyEventManager.Instance.RememberedTotal);
         NTP.Instance.RequestDate();
+    }
+
+    private static void Reopen(float seconds)
+    {
+        InputLines.Click("CanvasHUD/Menus/WeeklyEventMenu/Close");
+        InputLines.RunFrames(1f);
+        InputLines.Show("WeeklyEventMenu");
+        InputLines.RunFrames(seconds);
     }
 
     [Fact]

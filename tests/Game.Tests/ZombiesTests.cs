@@ -177,6 +177,15 @@ public class ZombiesTests
         Assert.True(seen.SequenceEqual(new[] { false }) && hp.Current < hp.Max && f.Hits == 0 && zone);
         Run(1);
         Assert.False(zone);
+
+        // A template with a lifetime alone makes a zone, in a box of no size.
+        var options = new AoeOptions<Aoe.TemplateOption>();
+        options[Aoe.TemplateOption.LifeTime] = TimeSpan.FromSeconds(1);
+        var bare = new AoeTemplate();
+        bare.CreateTemplate(new List<IAoeEffectSubscriber>(), options);
+        var box = new GameObject("aoe").AddComponent<AoeObject>();
+        box.Init(bare);
+        Assert.Equal(Vector2.zero, box.HalfSize);
         Assert.Equal(0.5f, Battle("2").AoeTemplates.Spawn(Aoe.Template.SmallFireExplosion, Vector3.zero).LifeTime);
     }
 
