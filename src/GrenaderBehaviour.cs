@@ -206,9 +206,11 @@ public class GrenaderBehaviour : HumanBehaviour
     private void OnDestroy()
     {
         if (GameController.Instance!=null)
+        {
             GameController.Instance.BattleEnded -= OnBattleEnded;
-        if (GameController.Instance != null && GameController.Instance.PVPBattleGui != null)
-            GameController.Instance.PVPBattleGui.BlockedSet -= OnPvpBlockSet;
+            if (GameController.Instance.PVPBattleGui != null)
+                GameController.Instance.PVPBattleGui.BlockedSet -= OnPvpBlockSet;
+        }
  
     }
 }
