@@ -43,59 +43,58 @@ public class BattleLoot : MonoBehaviour
 		{
 			// Clearing first makes re-initialisation replace the pool rather than append to it.
 			pool.Clear();
-			string[] array = inBattleRewardString.Split(new char[1] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-			string[] array2 = array;
-			foreach (string text in array2)
+			string[] entries = inBattleRewardString.Split(new char[1] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+			foreach (string text in entries)
 			{
-				string[] array3 = text.Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-				if (array3.Length != 4)
+				string[] tokens = text.Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				if (tokens.Length != 4)
 				{
 					Debug.LogWarning("in battle reward parsing failed: " + text);
 					continue;
 				}
 				InBattleItem inBattleItem = new InBattleItem();
-				if (array3[0].Equals("stamina", StringComparison.OrdinalIgnoreCase))
+				if (tokens[0].Equals("stamina", StringComparison.OrdinalIgnoreCase))
 				{
 					inBattleItem.Type = InBattleItemType.Fuel;
 				}
-				else if (array3[0].Equals("coins", StringComparison.OrdinalIgnoreCase))
+				else if (tokens[0].Equals("coins", StringComparison.OrdinalIgnoreCase))
 				{
 					inBattleItem.Type = InBattleItemType.Coins;
 				}
-				else if (array3[0].Equals("water", StringComparison.OrdinalIgnoreCase))
+				else if (tokens[0].Equals("water", StringComparison.OrdinalIgnoreCase))
 				{
 					inBattleItem.Type = InBattleItemType.Water;
 				}
-				else if (array3[0].Equals("xmasBox", StringComparison.OrdinalIgnoreCase))
+				else if (tokens[0].Equals("xmasBox", StringComparison.OrdinalIgnoreCase))
 				{
 					inBattleItem.Type = InBattleItemType.XmasBox;
 				}
 				else
 				{
-					Debug.LogWarning("in battle reward, unknown item: " + array3[0]);
+					Debug.LogWarning("in battle reward, unknown item: " + tokens[0]);
 					continue;
 				}
-				int result2;
-				if (!int.TryParse(array3[1], out result2))
+				int dropCount;
+				if (!int.TryParse(tokens[1], out dropCount))
 				{
 					Debug.LogWarning("in battle reward parsing failed: " + text);
 					continue;
 				}
-				int result3;
-				if (!int.TryParse(array3[2], out result3))
+				int amountPerDrop;
+				if (!int.TryParse(tokens[2], out amountPerDrop))
 				{
 					Debug.LogWarning("in battle reward parsing failed: " + text);
 					continue;
 				}
-				int result4;
-				if (!int.TryParse(array3[3], out result4))
+				int weight;
+				if (!int.TryParse(tokens[3], out weight))
 				{
 					Debug.LogWarning("in battle reward parsing failed: " + text);
 					continue;
 				}
-				inBattleItem.RemainingDropCount = result2;
-				inBattleItem.AmountPerDrop = result3;
-				inBattleItem.ChanceWeight = result4;
+				inBattleItem.RemainingDropCount = dropCount;
+				inBattleItem.AmountPerDrop = amountPerDrop;
+				inBattleItem.ChanceWeight = weight;
 				pool.Add(inBattleItem);
 			}
 		}
@@ -123,26 +122,26 @@ public class BattleLoot : MonoBehaviour
 		{
 			// The filter is lazy and enumerated twice; both passes see the same items because
 			// nothing changes counts between them.
-			IEnumerable<InBattleItem> enumerable = pool.Where((InBattleItem i) => i.RemainingDropCount > 0 && i.Type != InBattleItemType.XmasBox);
-			int num = 0;
-			foreach (InBattleItem item2 in enumerable)
+			IEnumerable<InBattleItem> candidates = pool.Where((InBattleItem i) => i.RemainingDropCount > 0 && i.Type != InBattleItemType.XmasBox);
+			int totalWeight = 0;
+			foreach (InBattleItem item in candidates)
 			{
-				num += item2.ChanceWeight;
+				totalWeight += item.ChanceWeight;
 			}
 			// Roulette pick: with weights 3 and 1, a roll of 0..2 picks the first and 3 the
 			// second. If the total is zero, Range(0, 0) returns 0, no item satisfies 0 < 0, and
 			// null is returned.
-			int num2 = UnityEngine.Random.Range(0, num);
-			int num3 = 0;
-			foreach (InBattleItem item3 in enumerable)
+			int roll = UnityEngine.Random.Range(0, totalWeight);
+			int runningWeight = 0;
+			foreach (InBattleItem item in candidates)
 			{
-				num3 += item3.ChanceWeight;
-				if (num2 < num3)
+				runningWeight += item.ChanceWeight;
+				if (roll < runningWeight)
 				{
 					// The count is decremented on pick, so an item leaves the draw once its
 					// configured drops are used up.
-					item3.RemainingDropCount--;
-					return item3;
+					item.RemainingDropCount--;
+					return item;
 				}
 			}
 			return null;
@@ -168,34 +167,34 @@ public class BattleLoot : MonoBehaviour
 		public void Init(CreatureTemplate.CreatureType creatureType, string config)
 		{
 			CreatureType = creatureType;
-			string[] array = config.Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			if (array.Length != 3)
+			string[] tokens = config.Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (tokens.Length != 3)
 			{
-				FailInit("Invalid tokens count: " + array.Length + " expected 3");
+				FailInit("Invalid tokens count: " + tokens.Length + " expected 3");
 				return;
 			}
-			int result2;
-			if (!int.TryParse(array[0], out result2))
+			int maxLootCount;
+			if (!int.TryParse(tokens[0], out maxLootCount))
 			{
 				FailInit("Failed to parse maxLootCount");
 				return;
 			}
-			int result3;
-			if (!int.TryParse(array[1], out result3))
+			int amountPerDrop;
+			if (!int.TryParse(tokens[1], out amountPerDrop))
 			{
 				FailInit("Failed to parse amountPerDrop");
 				return;
 			}
-			int result4;
-			if (!int.TryParse(array[2], out result4))
+			int lootDropChance;
+			if (!int.TryParse(tokens[2], out lootDropChance))
 			{
 				FailInit("Failed to parse lootDropChance");
 				return;
 			}
 			SpawnedLootCount = 0;
-			AmountPerDrop = result3;
-			MaxLootCount = result2;
-			LootDropChance = result4;
+			AmountPerDrop = amountPerDrop;
+			MaxLootCount = maxLootCount;
+			LootDropChance = lootDropChance;
 		}
 
 		private void FailInit(string reason)
@@ -287,10 +286,9 @@ public class BattleLoot : MonoBehaviour
 
 	private void SpawnBattleLoot(CommonUnitBehaviour unit)
 	{
-		GameController instance = GameController.Instance;
 		// Loot only spawns while the battle state is 0; kills after that state changes drop
 		// nothing.
-		if (instance.BattleState == 0)
+		if (GameController.Instance.BattleState == GameController.BattleStateEnum.InProgress)
 		{
 			InBattleItem randomInBattleItem = GetRandomInBattleItem(unit);
 			if (randomInBattleItem != null)
@@ -321,11 +319,11 @@ public class BattleLoot : MonoBehaviour
 			return inBattleItemsPool.GetXmasBox();
 		}
 		MissionInfo mission = GameController.Settings.Mission;
-		int num = (int)GameController.Instance.BattleDuration;
+		int battleSeconds = (int)GameController.Instance.BattleDuration;
 		// Water drops are paced by battle time: at 65 s with an interval of 20, 65/20 = 3, so
 		// water can drop until waterDropCount passes 3. The item is reused and is never
 		// decremented, so it has no count limit of its own.
-		if (unit.InClickableZone && num / mission.WaterDropInterval >= waterDropCount)
+		if (unit.InClickableZone && battleSeconds / mission.WaterDropInterval >= waterDropCount)
 		{
 			waterDropCount++;
 			tempWaterItem.Type = InBattleItemType.Water;
