@@ -181,7 +181,7 @@ public class AdManager
     private void OnAdAvailabilityChanged(IAdAdapter adapter, bool isAvailable, Zone zone)
     {
         bool was = IsAdAvailable(zone);
-        bool don = false;
+        bool changed = false;
         var readyZones = activeAdapterInfo.ReadyZones;
         if (isAvailable)
         {
@@ -190,18 +190,18 @@ public class AdManager
             if (!readyZones.Contains(zone))
             {
                 readyZones.Add(zone);
-                don = true;
+                changed = true;
             }
         }
         else
         {
             if (readyZones.Remove(zone))
             {
-                don = true;
+                changed = true;
             }
         }
 
-        if (!don)
+        if (!changed)
         {
             return;
         }
