@@ -23,19 +23,19 @@ public class AoeEffectPrefab : IAoeEffectInitializer, IAoeEffectSubscriber
             Options = options;
         }
 
-        public void AoeSubscribe(AoeObject obj)
+        public void AoeSubscribe(AoeObject aoe)
         {
-            GameObject prefab = UnityEngine.Object.Instantiate<GameObject>(Prefab);
-            prefab.transform.SetParent(obj.transform, false);
+            GameObject instance = UnityEngine.Object.Instantiate<GameObject>(Prefab);
+            instance.transform.SetParent(aoe.transform, false);
 
             // Includes inactive children is not requested, so only active components are wired.
-            IAoeEffectSubscriber[] subscribers = prefab.GetComponentsInChildren<IAoeEffectSubscriber>();
+            IAoeEffectSubscriber[] subscribers = instance.GetComponentsInChildren<IAoeEffectSubscriber>();
             foreach (IAoeEffectSubscriber sub in subscribers)
             {
                 var init = sub as IAoeEffectInitializer;
 
                 if (init != null) init.AoeEffectInit(Options);
-                sub.AoeSubscribe(obj);
+                sub.AoeSubscribe(aoe);
             }
         }
     }

@@ -166,9 +166,9 @@ public class AoeObject: MonoBehaviour, IBounds
         /// <summary>
         /// A dead unit is forgotten, so a later unit counts as a first-time visitor.
         /// </summary>
-        void OnUnitDied(ICommonBehaviour obj)
+        void OnUnitDied(ICommonBehaviour unit)
         {
-            Visitors.Remove(obj);
+            Visitors.Remove(unit);
         }
 
         System.Collections.IEnumerator TargetsUpdater()

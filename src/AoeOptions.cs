@@ -29,15 +29,15 @@ public class AoeOptions<TEnum>
 		}
 
 		/// <summary>
-		/// With mustHave, a missing or wrong-typed option throws; without it, x keeps defaultValue
+		/// With mustHave, a missing or wrong-typed option throws; without it, result keeps defaultValue
 		/// and false is returned.
 		/// </summary>
-		public bool TryGetOption<T>(TEnum option, out T x, T defaultValue, bool mustHave = false)
+		public bool TryGetOption<T>(TEnum option, out T result, T defaultValue, bool mustHave = false)
 		{
-			x = defaultValue;
+			result = defaultValue;
 			object value;
-			bool res = options.TryGetValue(option, out value);
-			if (!res) {
+			bool found = options.TryGetValue(option, out value);
+			if (!found) {
 				if (mustHave) 
 				{
 					throw new Exception("AoeEffect must have option " + option);
@@ -55,7 +55,7 @@ public class AoeOptions<TEnum>
 				return false;
 			}
 
-			x = (T)value;
+			result = (T)value;
 			return true;
 		}
 	}
