@@ -21,7 +21,7 @@ public class AttackManager
             if (target == null)
                 throw new System.Exception("AttackManager can't attack target who == null");
 
-            bool victim = target.Attacked(dealer, damage, dmgType, dmgDirX, options);
-            return victim;
+            bool killed = target.Attacked(dealer, damage, dmgType, dmgDirX, options);
+            return killed;
         }
     }
