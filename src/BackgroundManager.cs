@@ -187,10 +187,10 @@ public class BackgroundManager : MonoBehaviour
     /// </summary>
     private void InstantiateGroundsPrefabs(string backgroundName, string foregroundName, float shift)
     {
-        var instBackground = resources.Backgrounds.GetPrefab(backgroundName);
-        if (instBackground != null)
+        var backgroundPrefab = resources.Backgrounds.GetPrefab(backgroundName);
+        if (backgroundPrefab != null)
         {
-            var goBackground = Instantiate(instBackground);
+            var goBackground = Instantiate(backgroundPrefab);
             goBackground.transform.SetParent(backgroundTransform, false);
             goBackground.transform.localPosition = Vector3.right * shift;
         }
@@ -199,10 +199,10 @@ public class BackgroundManager : MonoBehaviour
             throw new System.Exception("Not found Background: " + backgroundName + "; Mission: " + mission.Id);
         }
 
-        var instForeground = resources.Foregrounds.GetPrefab(foregroundName);
-        if (instForeground != null)
+        var foregroundPrefab = resources.Foregrounds.GetPrefab(foregroundName);
+        if (foregroundPrefab != null)
         {
-            var goForeground = Instantiate(instForeground);
+            var goForeground = Instantiate(foregroundPrefab);
             goForeground.transform.SetParent(foregroundTransform, false);
             goForeground.transform.localPosition = Vector3.right * shift;
         }
