@@ -230,9 +230,9 @@ public class BarricadeBehaviour : CommonBaseBehaviour
 
 	private IEnumerator CoHideAndDestroyBarricadeParticles(GameObject particleContainer)
 	{
-		var dt = Time.fixedTime;
+		var startTime = Time.fixedTime;
 		const float fadeAfter = 30f;
-		while ((Time.fixedTime - dt) < fadeAfter) yield return WaitFor.FixedUpdate;
+		while ((Time.fixedTime - startTime) < fadeAfter) yield return WaitFor.FixedUpdate;
 		Destroy(particleContainer);
 	}
 
