@@ -97,9 +97,9 @@ public class BuffActionsManager : IDisposable
 		waterAmountPerDrop = BattleParams.Instance.WaterBuffDropAmount;
 		waterDropInterval = BuffManager.Instance.GetBuffRankDependentValue(BuffManager.Type.ImprovedGenerator, BuffManager.RankDependentType.Value, -1);
 		int level = BuffManager.Instance.Level;
-		for (int num = 0; num < 3; num++)
+		for (int i = 0; i < 3; i++)
 		{
-			BuffManager.Type type = (BuffManager.Type)num;
+			BuffManager.Type type = (BuffManager.Type)i;
 			buffStates.Add(new BuffState(type, level));
 		}
 		GameController.Instance.UnitRegister.LeftUnitAdded += OnLeftUnitAdded;
@@ -142,7 +142,7 @@ public class BuffActionsManager : IDisposable
 
 	private bool IsBuffStartAvailable()
 	{
-		if (GameController.Instance.BattleState != 0 || ActiveBuff != BuffManager.Type.None)
+		if (GameController.Instance.BattleState != GameController.BattleStateEnum.InProgress || ActiveBuff != BuffManager.Type.None)
 		{
 			return false;
 		}
@@ -246,9 +246,9 @@ public class BuffActionsManager : IDisposable
 		Vector3 position = new Vector3(0f, 0f, 0f);
 		// Drops land between the two bases with a 20-unit margin on each side. The int Range is
 		// made inclusive with +1, and z spans 0..92.
-		int num = (int)GameController.Instance.LeftTeam.Base.Right + 20;
-		int num2 = (int)GameController.Instance.RightTeam.Base.Left - 20;
-		position.x = UnityEngine.Random.Range(num, num2 + 1);
+		int minX = (int)GameController.Instance.LeftTeam.Base.Right + 20;
+		int maxX = (int)GameController.Instance.RightTeam.Base.Left - 20;
+		position.x = UnityEngine.Random.Range(minX, maxX + 1);
 		position.z = UnityEngine.Random.Range(0f, 92f);
 		fxLoot.Init(BattleLoot.InBattleItemType.Water, waterAmountPerDrop);
 		fxLoot.transform.position = position;
@@ -261,7 +261,7 @@ public class BuffActionsManager : IDisposable
 		List<ICommonBehaviour> list = GameController.Instance.UnitRegister.LeftUnits.ToList();
 		foreach (ICommonBehaviour unit in list)
 		{
-			if (GameController.Instance.BattleState != 0)
+			if (GameController.Instance.BattleState != GameController.BattleStateEnum.InProgress)
 			{
 				break;
 			}
@@ -308,10 +308,9 @@ public class BuffActionsManager : IDisposable
 
 	private void ApplyEnhancedTeam(CommonUnitBehaviour unit)
 	{
-		BuffManager.Type enhancedTeam = BuffManager.Type.EnhancedTeam;
-		DoBuffEffect(unit, enhancedTeam);
+		DoBuffEffect(unit, BuffManager.Type.EnhancedTeam);
 		unitsBuffedWithEnhancedTeam.Add(unit);
-		float buffCoeff = BuffManager.Instance.GetBuffCoeff(enhancedTeam);
+		float buffCoeff = BuffManager.Instance.GetBuffCoeff(BuffManager.Type.EnhancedTeam);
 		CreatureInstance creature = unit.Creature;
 		// Integers are rounded up, so any positive base gains at least 1. A coefficient of 1.5 on
 		// damage 7 gives ceil(3.5) = 4.
