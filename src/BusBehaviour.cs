@@ -105,8 +105,6 @@ public class BusBehaviour : CommonBaseBehaviour
 		if (IsDead || dealer == null)
 			return false;
 
-		int dmg = damage;
-
 		Vector3 spawnPos;
 		if (hitTransform != null)
 		{
@@ -124,11 +122,11 @@ public class BusBehaviour : CommonBaseBehaviour
 		base.Attacked(dealer, damage, dmgType, dmgDirX, options);
 
 		if (!Settings.Instance.LocalSave.IsImmortalBasesOn)
-			HealthPoints.Subtract(dmg, options.TryGet<bool>(AttackOption.DamagePastShield, false));
+			HealthPoints.Subtract(damage, options.TryGet<bool>(AttackOption.DamagePastShield, false));
 
 		CheckDamageForShieldParts();
 
-		SpawnDamageTextOnHit(spawnPos, dmg);
+		SpawnDamageTextOnHit(spawnPos, damage);
 
 		DoBlinkOnHit();
 
