@@ -45,20 +45,20 @@ public class CameraController : MonoBehaviour
 		{
 			TweenUtils.KillAndNull(ref shakeOnBulletShot);
 		}
-		float f = Random.Range(0f, Mathf.PI * 2f);
+		float angle = Random.Range(0f, Mathf.PI * 2f);
 		// Kicks 4 units in a random screen-plane direction from the current offset, then eases
 		// back to zero over 0.096 s.
-		Vector3 vector = new Vector3(Mathf.Cos(f), Mathf.Sin(f), 0f) * 4f;
-		Vector3 to = currentBulletShotOffset + vector;
+		Vector3 kick = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0f) * BulletShotLength;
+		Vector3 to = currentBulletShotOffset + kick;
 		shakeOnBulletShot = DOTween.Sequence().Append(DOTween.To(() => currentBulletShotOffset, delegate(Vector3 v)
 		{
 			currentBulletShotOffset = v;
 			UpdatePosition();
-		}, to, 0.016f)).Append(DOTween.To(() => to, delegate(Vector3 v)
+		}, to, DurationForward)).Append(DOTween.To(() => to, delegate(Vector3 v)
 		{
 			currentBulletShotOffset = v;
 			UpdatePosition();
-		}, Vector3.zero, 0.096f))
+		}, Vector3.zero, DurationBack))
 			.OnKill(delegate
 			{
 				shakeOnBulletShot = null;
