@@ -28,8 +28,8 @@ public class CorpseManager : IDisposable
 
 		public ResurrectTime()
 		{
-			CorpseLifeTime = 10f;
-			CorpseLifeTimeDelta = 1f;
+			CorpseLifeTime = DefaultCorpseLifeTime;
+			CorpseLifeTimeDelta = DefaultRandomDelta;
 		}
 
 		public ResurrectTime(float corpseLifeTime, float corpseLifeTimeDelta)
@@ -265,7 +265,7 @@ public class CorpseManager : IDisposable
 	{
 		if (!IsResurrectingCreature(creature))
 		{
-			return 10f;
+			return ResurrectTime.DefaultCorpseLifeTime;
 		}
 		return resurrectInfos[creature].CorpseResurrectTime.CorpseLifeTime;
 	}
@@ -422,7 +422,7 @@ public class CorpseManager : IDisposable
 		// The counter counts this death, so a table count of 2 allows rising on the first and
 		// second death only.
 		int resurrectCounter = unit.ResurrectCounter + 1;
-		float corpseLifeTime = 10f;
+		float corpseLifeTime = ResurrectTime.DefaultCorpseLifeTime;
 		CommonUnitBehaviour.ResurrectType resurrectType = CommonUnitBehaviour.ResurrectType.Normal;
 		UnitTeam oldTeam = unit.Team;
 		if (IsResurrectingUnit(unit.CreatureType))
@@ -483,13 +483,12 @@ public class CorpseManager : IDisposable
 		float posX = corpse.transform.position.x;
 		float posZ = corpse.transform.position.z;
 		int dirX = ((corpse.Scale.x > 0f) ? 1 : (-1));
-		bool isCorpseCanSpawn = false;
-		// Despite its name, isCorpseCanSpawn set to true means the corpse is only hidden and
-		// nothing spawns: either there is no spawn type, or the spawn point shifted by SpawnShift
-		// falls inside the bus.
+		bool hideWithoutSpawn = false;
+		// hideWithoutSpawn set to true means the corpse is only hidden and nothing spawns: either
+		// there is no spawn type, or the spawn point shifted by SpawnShift falls inside the bus.
 		if (spawnType == CreatureTemplate.CreatureType.None)
 		{
-			isCorpseCanSpawn = true;
+			hideWithoutSpawn = true;
 		}
 		else if (GameController.Instance.LeftTeam.BattleBus != null)
 		{
@@ -499,10 +498,10 @@ public class CorpseManager : IDisposable
 			{
 				throw new Exception("Not found template for: " + spawnType);
 			}
-			float spawnShiftX = (float)creature.SpawnShift * (float)dirX;
-			isCorpseCanSpawn = GameController.Instance.LeftTeam.BattleBus.IsInsideBus(posX + spawnShiftX, posZ);
+			float spawnShiftX = creature.SpawnShift * (float)dirX;
+			hideWithoutSpawn = GameController.Instance.LeftTeam.BattleBus.IsInsideBus(posX + spawnShiftX, posZ);
 		}
-		if (isCorpseCanSpawn)
+		if (hideWithoutSpawn)
 		{
 			corpse.Hide(fast: true);
 			return;
@@ -539,8 +538,8 @@ public class CorpseManager : IDisposable
 			}
 			else
 			{
-				FxDecal decal2 = SpawnDecal(decalSprite, position, direction, null, isTimeOrderDecal: false);
-				CreatureTemplate.ApplyAnimOffsetY(unitType, decal2.SpriteRenderer.transform);
+				FxDecal decal = SpawnDecal(decalSprite, position, direction, null, isTimeOrderDecal: false);
+				CreatureTemplate.ApplyAnimOffsetY(unitType, decal.SpriteRenderer.transform);
 			}
 		}
 	}
