@@ -49,7 +49,7 @@ public class DebugMenuCurrency : MonoBehaviour
         }
     }
 
-    private void OnCurrencyChanged(int arg1, int arg2)
+    private void OnCurrencyChanged(int oldAmount, int newAmount)
     {
         Refresh();
     }
