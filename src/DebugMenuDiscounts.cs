@@ -56,12 +56,12 @@ public class DebugMenuDiscounts : MonoBehaviour
     {
         GameObject go = new GameObject("log");
 
-        Text t = go.AddComponent<Text>();
-        t.text = log;
-        t.color = Color.green;
-        t.fontStyle = FontStyle.Bold;
-        t.fontSize = 15;
-        t.font = logsFont;
+        Text label = go.AddComponent<Text>();
+        label.text = log;
+        label.color = Color.green;
+        label.fontStyle = FontStyle.Bold;
+        label.fontSize = 15;
+        label.font = logsFont;
         go.transform.SetParent(logZone.transform, false);
         UpdateText();
     }
@@ -97,30 +97,30 @@ public class DebugMenuDiscounts : MonoBehaviour
 
     private void PrintCurrentClick()
     {
-        StringBuilder b = new StringBuilder();
-        b.AppendLine("Start sequence");
+        StringBuilder builder = new StringBuilder();
+        builder.AppendLine("Start sequence");
 
-        PrintSequence(b, DiscountsManager.Instance.SequenceStart);
-        b.AppendLine("Random sequence");
+        PrintSequence(builder, DiscountsManager.Instance.SequenceStart);
+        builder.AppendLine("Random sequence");
 
-        PrintSequence(b, DiscountsManager.Instance.SequenceRandom);
+        PrintSequence(builder, DiscountsManager.Instance.SequenceRandom);
 
-        Discount.Log(b.ToString());
+        Discount.Log(builder.ToString());
     }
 
-    private void PrintSequence(StringBuilder b, Discount.ISequence sequence)
+    private void PrintSequence(StringBuilder builder, Discount.ISequence sequence)
     {
         foreach (Discount.ISequenceItem item in sequence.Discounts)
         {
-            b.Append(sequence.IsElementAvailable(item, DiscountsManager.Instance) ? "[+] " : "[x] ");
-            b.Append(item.ID.ToString());
-            b.Append(" ");
+            builder.Append(sequence.IsElementAvailable(item, DiscountsManager.Instance) ? "[+] " : "[x] ");
+            builder.Append(item.ID.ToString());
+            builder.Append(" ");
             foreach (Discount.IElement e in item.Elements)
             {
-                b.Append(e.ToString());
-                b.Append(" ");
+                builder.Append(e.ToString());
+                builder.Append(" ");
             }
-            b.AppendLine();
+            builder.AppendLine();
         }
     }
 
@@ -128,11 +128,11 @@ public class DebugMenuDiscounts : MonoBehaviour
     {
         // The seconds to add are read from the button's own label, so each button's label must be
         // an integer such as "3600" or "-60".
-        string arg = btn.GetComponentInChildren<TextV2>().text;
+        string label = btn.GetComponentInChildren<TextV2>().text;
 
-        int v = int.Parse(arg);
+        int seconds = int.Parse(label);
 
-        Settings.Instance.LocalSave.DebugDiscountsTime += TimeSpan.FromSeconds(v);
+        Settings.Instance.LocalSave.DebugDiscountsTime += TimeSpan.FromSeconds(seconds);
 
         UpdateText();
     }

@@ -36,11 +36,11 @@ public class DebugMenuRewards : MonoBehaviour
         }
         panels.Clear();
 
-        string s = Settings.Instance.LocalSave.DebugMenuRewardsList;
+        string rewardsList = Settings.Instance.LocalSave.DebugMenuRewardsList;
 
         // With no saved list, a default set is built covering each reward kind once, then
         // serialized the same way Save does so both paths feed the parsing below.
-        if(string.IsNullOrEmpty(s))
+        if(string.IsNullOrEmpty(rewardsList))
         {
             List<QuestReward> rewards = new List<QuestReward>();
             QuestReward debugReward = new QuestReward();
@@ -108,20 +108,20 @@ public class DebugMenuRewards : MonoBehaviour
             debugReward.RandomPaints = 1;
             rewards.Add(debugReward);
 
-            StringBuilder b = new StringBuilder();
+            StringBuilder builder = new StringBuilder();
 
             foreach (QuestReward reward in rewards)
             {
-                b.Append(QuestRewardSaveToString.SaveToString(reward));
-                b.Append('#');
+                builder.Append(QuestRewardSaveToString.SaveToString(reward));
+                builder.Append('#');
             }
 
-            s = b.ToString();
+            rewardsList = builder.ToString();
         }
 
         // Empty entries are dropped, so the trailing '#' that Save writes does not yield an empty
         // reward.
-        string[] rewardsStr = s.Split(new char[] { '#' }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] rewardsStr = rewardsList.Split(new char[] { '#' }, System.StringSplitOptions.RemoveEmptyEntries);
         foreach (var r in rewardsStr)
         {
             CreatePanel(QuestReward.Parse(r, null));
@@ -191,16 +191,16 @@ public class DebugMenuRewards : MonoBehaviour
 
     private void Save()
     {
-        StringBuilder b = new StringBuilder();
+        StringBuilder builder = new StringBuilder();
 
         foreach (var panel in panels)
         {
             QuestReward r = panel.Reward;
-            b.Append(QuestRewardSaveToString.SaveToString(r));
+            builder.Append(QuestRewardSaveToString.SaveToString(r));
 
-            b.Append('#');
+            builder.Append('#');
         }
 
-        Settings.Instance.LocalSave.DebugMenuRewardsList = b.ToString();
+        Settings.Instance.LocalSave.DebugMenuRewardsList = builder.ToString();
     }
 }

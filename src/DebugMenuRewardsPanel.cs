@@ -46,9 +46,9 @@ public class DebugMenuRewardsPanel : MonoBehaviour
 
         // Resolving a clone keeps random entries unresolved in the stored reward, so each press
         // rolls them again.
-        QuestReward q = Reward.Clone();
-        q.Resolve(DropManager.RandomSeed.Common, null);
-        List<QuestReward> chestContents = QuestRewardSplit.Split(q);
+        QuestReward resolvedReward = Reward.Clone();
+        resolvedReward.Resolve(DropManager.RandomSeed.Common, null);
+        List<QuestReward> chestContents = QuestRewardSplit.Split(resolvedReward);
 
         chestPlace.AllChestsOpened += () => chestPlace.StartCoroutine(AllOpened(chestPlace));
 
