@@ -57,16 +57,16 @@ public class DebugMenuUpgradeUnits : MonoBehaviour
         }
     }
 
-    private void PerformAdd(int v)
+    private void PerformAdd(int amount)
     {
         // Zero resets the bonus; any other value adds to it, e.g. +2 then +3 gives 5.
-        if(v == 0)
+        if(amount == 0)
         {
             Bonus = 0;
         }
         else
         {
-            Bonus += v;
+            Bonus += amount;
         }
 
         UpdateBonusText();
