@@ -407,8 +407,8 @@ public class DiscountsManager : CommonReader, Discount.IManager, ISaveable
         IEnumerable<Discount.ISequenceItem> availableValuePacks = SequenceValuePacks.FindAvailable(this);
         if (availableValuePacks.Any())
         {
-            Discount.ISequenceItem discountStart = SequenceValuePacks.SelectNext(availableValuePacks);
-            CreateValuePackDiscount(discountStart);
+            Discount.ISequenceItem valuePack = SequenceValuePacks.SelectNext(availableValuePacks);
+            CreateValuePackDiscount(valuePack);
 
             Discount.Log("Selected discount from valuePack sequence. Processing valuePacks complete.");
             return;
@@ -424,8 +424,8 @@ public class DiscountsManager : CommonReader, Discount.IManager, ISaveable
         availableValuePacks = SequenceValuePacks.FindAvailable(this);
         if (availableValuePacks.Any())
         {
-            Discount.ISequenceItem discountStart = SequenceValuePacks.SelectNext(availableValuePacks);
-            CreateValuePackDiscount(discountStart);
+            Discount.ISequenceItem valuePack = SequenceValuePacks.SelectNext(availableValuePacks);
+            CreateValuePackDiscount(valuePack);
 
             Discount.Log("Selected discount from valuePack sequence. Processing valuePacks complete.");
             return;
