@@ -237,7 +237,7 @@ public class EventBillBehaviour : HumanRangeBehaviour
         float baseX = GameController.Instance.ZombieBase.transform.position.x;
         // Misses land within 300 units behind the zombie base x and in a depth band from 0 to 92.
         float shotX = Random.Range(baseX - 300f, baseX);
-        float shotZ = Random.Range(0f, 92f);
+        float shotZ = Random.Range(GameController.RoadMinZ, GameController.RoadMaxZ);
         FxBulletHit fx = Instantiate(GameController.Instance.BattleEffects.FxBulletHit);
         fx.transform.position = new Vector3(shotX, ApplySpriteOffsetY.Get(shotZ), shotZ);
     }
