@@ -1110,7 +1110,7 @@ public class GameController : SceneController
                     LeftTeam.Base.HealthPoints, Settings.Mission
                 );
                 MissionsStorage.Instance.AddMissionWin(
-                    Settings.Mission.Id, stars, (int) LeftTeam.Base.HealthPoints.CurrentInPercent);
+                    Settings.Mission.Id, stars, LeftTeam.Base.HealthPoints.CurrentInPercent);
 
                 StartCoroutine(CoHumansWonScenario());
             }
