@@ -77,10 +77,10 @@ public class HumanBehaviour : CommonHumanBehaviour
             }
             else if (IsMovingAwayFromBusWay)
             {
-                var routine2 = CoMoveAwayFromBusWay();
-                while (routine2.MoveNext())
+                var routine = CoMoveAwayFromBusWay();
+                while (routine.MoveNext())
                 {
-                    yield return routine2.Current;
+                    yield return routine.Current;
                 }
             }
             else if (IsBanditLeavingBase())
@@ -93,14 +93,14 @@ public class HumanBehaviour : CommonHumanBehaviour
             }
             else if (CustomMainLoopAction != null)
             {
-                var routine3 = CustomMainLoopAction;
+                var routine = CustomMainLoopAction;
                 // Stops early if the action is cleared from outside during its run.
-                while (CustomMainLoopAction != null && routine3.MoveNext())
+                while (CustomMainLoopAction != null && routine.MoveNext())
                 {
-                    yield return routine3.Current;
+                    yield return routine.Current;
                 }
                 // An action queued by the ending one is kept for the next pass.
-                if (CustomMainLoopAction == routine3)
+                if (CustomMainLoopAction == routine)
                     CustomMainLoopAction = null;
             }
             else
@@ -184,10 +184,10 @@ public class HumanBehaviour : CommonHumanBehaviour
  
                     if (distantTarget != null)
                     {
-                        var routine2 = CoMoveTo(distantTarget);
-                        while (routine2.MoveNext())
+                        var routine = CoMoveTo(distantTarget);
+                        while (routine.MoveNext())
                         {
-                            yield return routine2.Current;
+                            yield return routine.Current;
                         }
                     }
                     else
@@ -235,10 +235,10 @@ public class HumanBehaviour : CommonHumanBehaviour
  
             if (IsMovingAwayFromBusWay)
             {
-                var routine1 = CoMoveAwayFromBusWay();
-                while (routine1.MoveNext())
+                var routine = CoMoveAwayFromBusWay();
+                while (routine.MoveNext())
                 {
-                    yield return routine1.Current;
+                    yield return routine.Current;
                 }
             }
             else if (FreezeDebuffActive && HaveIdle)
@@ -260,10 +260,10 @@ public class HumanBehaviour : CommonHumanBehaviour
                 // else attack the base
                 if (enemyBase != null && !enemyBase.IsDead && !Targeter.IsTargetInVerticalMeleeZone(enemyBase))
                 {
-                    var routine2 = CoMoveTo(enemyBase);
-                    while (routine2.MoveNext())
+                    var routine = CoMoveTo(enemyBase);
+                    while (routine.MoveNext())
                     {
-                        yield return routine2.Current;
+                        yield return routine.Current;
                     }
                 }
                 else
@@ -273,10 +273,10 @@ public class HumanBehaviour : CommonHumanBehaviour
  
                     if (enemyBaseInMeleeRange != null)
                     {
-                        var routine2 = CoAttackMelee(enemyBaseInMeleeRange, ClipIdle);
-                        while (routine2.MoveNext())
+                        var routine = CoAttackMelee(enemyBaseInMeleeRange, ClipIdle);
+                        while (routine.MoveNext())
                         {
-                            yield return routine2.Current;
+                            yield return routine.Current;
                         }
                     }
                     else
@@ -285,18 +285,18 @@ public class HumanBehaviour : CommonHumanBehaviour
  
                         if (distantTarget != null)
                         {
-                            var routine2 = CoOutflank(distantTarget);
-                            while (routine2.MoveNext())
+                            var routine = CoOutflank(distantTarget);
+                            while (routine.MoveNext())
                             {
-                                yield return routine2.Current;
+                                yield return routine.Current;
                             }
                         }
                         else
                         {
-                            var routine2 = CoMoveWithoutTarget();
-                            while (routine2.MoveNext())
+                            var routine = CoMoveWithoutTarget();
+                            while (routine.MoveNext())
                             {
-                                yield return routine2.Current;
+                                yield return routine.Current;
                             }
  
                             // if unit moved too far - dies
