@@ -86,13 +86,13 @@ public class HumanChopperBehaviour : HumanBehaviour
         actionOnCooldown = true;
         CheckSpecialAction();
 
-        var applaneAction = CoPlayClipOnce(ClipSpecial, SpecialAnimationEvent);
+        var routine = CoPlayClipOnce(ClipSpecial, SpecialAnimationEvent);
 
         // Stops stepping the clip as soon as the unit dies, so no further heal events fire after
         // death.
-        while (!IsDead && applaneAction.MoveNext())
+        while (!IsDead && routine.MoveNext())
         {
-            yield return applaneAction.Current;
+            yield return routine.Current;
         }
 
         // Runs as a separate coroutine so the main loop can resume at once while the cooldown
