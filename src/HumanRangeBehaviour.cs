@@ -108,11 +108,11 @@ public class HumanRangeBehaviour : CommonHumanBehaviour
 
     protected virtual IEnumerator CoStates()
     {
-        var waitResurrection = CoResurrect();
+        var routine = CoResurrect();
 
-        while (waitResurrection.MoveNext())
+        while (routine.MoveNext())
         {
-            yield return waitResurrection.Current;
+            yield return routine.Current;
         }
 
         SpawnBalloon(UnitReplics.ReplicType.HumanStartPVP, true);
@@ -124,11 +124,11 @@ public class HumanRangeBehaviour : CommonHumanBehaviour
             {
                 while (GameController.Instance.PVPBattleGui.Blocked)
                 {
-                    waitResurrection = CoIdle(ClipIdle);
-                    while (waitResurrection.MoveNext() && GameController.Instance.PVPBattleGui.Blocked)
+                    routine = CoIdle(ClipIdle);
+                    while (routine.MoveNext() && GameController.Instance.PVPBattleGui.Blocked)
                     {
                         SpawnBalloon(UnitReplics.ReplicType.HumanStartPVP, false);
-                        yield return waitResurrection.Current;
+                        yield return routine.Current;
                     }
                 }
             }
@@ -152,30 +152,30 @@ public class HumanRangeBehaviour : CommonHumanBehaviour
 
             if (FreezeDebuffActive && HaveIdle)
             {
-                waitResurrection = CoIdle(ClipIdle);
-                while (waitResurrection.MoveNext())
+                routine = CoIdle(ClipIdle);
+                while (routine.MoveNext())
                 {
-                    yield return waitResurrection.Current;
+                    yield return routine.Current;
                 }
             }
             else if (IsMovingAwayFromBusWay)
             {
-                waitResurrection = CoMoveAwayFromBusWay();
+                routine = CoMoveAwayFromBusWay();
 
-                while (waitResurrection.MoveNext())
+                while (routine.MoveNext())
                 {
-                    yield return waitResurrection.Current;
+                    yield return routine.Current;
                 }
             }
             else if (CustomMainLoopAction != null)
             {
-                waitResurrection = CustomMainLoopAction;
+                routine = CustomMainLoopAction;
 
                 // Checks the field on every step so outside code can cancel the custom action by
                 // setting it to null.
-                while (CustomMainLoopAction != null && waitResurrection.MoveNext())
+                while (CustomMainLoopAction != null && routine.MoveNext())
                 {
-                    yield return waitResurrection.Current;
+                    yield return routine.Current;
                 }
 
                 CustomMainLoopAction = null;
@@ -195,20 +195,20 @@ public class HumanRangeBehaviour : CommonHumanBehaviour
                 // so the unit keeps its ranged logic against bases.
                 if (meleeTarget == null || (meleeTarget != null && meleeTarget is CommonBaseBehaviour && !GameController.Settings.Mission.WithBarricade))
                 {
-                    waitResurrection = CoHasNoMeleeTarget();
+                    routine = CoHasNoMeleeTarget();
 
-                    while (waitResurrection.MoveNext())
+                    while (routine.MoveNext())
                     {
-                        yield return waitResurrection.Current;
+                        yield return routine.Current;
                     }
                 }
                 else
                 {
-                    waitResurrection = CoMeleeAttackTarget(meleeTarget);
+                    routine = CoMeleeAttackTarget(meleeTarget);
 
-                    while (waitResurrection.MoveNext())
+                    while (routine.MoveNext())
                     {
-                        yield return waitResurrection.Current;
+                        yield return routine.Current;
                     }
                 }
             }
