@@ -35,9 +35,9 @@ public class PVPBattleJudge : IDisposable
 		{
 			pvpTeams[UnitTeam.Left].Add(unit.CreatureType);
 		}
-		foreach (PVPUnit unit2 in GameController.Settings.PVPSettings.CurrentEnemy.Deck)
+		foreach (PVPUnit unit in GameController.Settings.PVPSettings.CurrentEnemy.Deck)
 		{
-			pvpTeams[UnitTeam.Right].Add(unit2.CreatureType);
+			pvpTeams[UnitTeam.Right].Add(unit.CreatureType);
 		}
 	}
 
