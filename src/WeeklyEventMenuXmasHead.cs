@@ -139,9 +139,9 @@ public class WeeklyEventMenuXmasHead : MonoBehaviour
     /// </summary>
     void RefreshBarFiller(int x)
     {
-        var maxStublenitsa = currentMax - currentMin;
-        var fact = x - currentMin;
-        var coef = (float)fact / maxStublenitsa;
+        var stageRange = currentMax - currentMin;
+        var stageProgress = x - currentMin;
+        var coef = (float)stageProgress / stageRange;
         var newBarSize = new Vector3(320f * coef, 0f, 0f);
         barFiller.localPosition = newBarSize;
         // Clamped to 0..320 because x can lie outside the current stage's range.
@@ -152,7 +152,7 @@ public class WeeklyEventMenuXmasHead : MonoBehaviour
 
         // Fires when the count reaches the stage threshold, but not on the remembered total, whose
         // rewards were given before; the stage then advances so each reward is given once.
-        if (fact == maxStublenitsa && x > WeeklyEventManager.Instance.RememberedTotal)
+        if (stageProgress == stageRange && x > WeeklyEventManager.Instance.RememberedTotal)
         {
             var giveMe = PersonalWeeklyEventRewardsMgr.Instance.Rewards[WeeklyEventManager.EventTypes.Xmas].ElementAt(currentStage).Value;
 
