@@ -276,8 +276,8 @@ public class TurretBehaviour: CommonBaseBehaviour, NoiseManager.INoiseEntity
 			Destroy(debugDmgText.gameObject);
 
 		debugDmgText = Instantiate(GameController.Instance.BattleEffects.FxDamageText);
-		Vector3 bulletPos = animator.transform.position;
-		debugDmgText.transform.position = new Vector3(bulletPos.x, bulletPos.y + 50, bulletPos.z - 0.02f);
+		Vector3 animatorPos = animator.transform.position;
+		debugDmgText.transform.position = new Vector3(animatorPos.x, animatorPos.y + 50, animatorPos.z - 0.02f);
 		debugDmgText.Init(msg, true);
 	}
 
