@@ -438,8 +438,7 @@ public class SoundsBattle : MonoBehaviour
         else
         {
             AudioClip sound = (isCritical) ? soundMeleeCritAttack : soundMeleeAttackZombie;
-            AudioSource source = sourceZombieAttack;
-            Manager.PlaySound(source, sound);
+            Manager.PlaySound(sourceZombieAttack, sound);
         }
     }
 
