@@ -123,7 +123,7 @@ public class PushManager
 			{
 				TryMoveByPush(unit, pos - value);
 				value = pos;
-			}, new Vector3(push * (float)dmgDirX, 0f, 0f), pushTime);
+			}, new Vector3(push * dmgDirX, 0f, 0f), pushTime);
 			tween.SetEase(ease);
 			tween.OnComplete(delegate
 			{
