@@ -5,12 +5,12 @@ using System.Collections.Generic;
 /// </summary>
 public class WeeklyEventGotItemsCounter
 {
-    private Dictionary<CollectableItem, int> list = new Dictionary<CollectableItem, int>();
+    private Dictionary<CollectableItem, int> itemCounts = new Dictionary<CollectableItem, int>();
 
     public void AddLoot(CollectableItem item)
     {
-        if (list.ContainsKey(item)) list[item]++;
-        else list.Add(item, 1);
+        if (itemCounts.ContainsKey(item)) itemCounts[item]++;
+        else itemCounts.Add(item, 1);
     }
 
     /// <summary>
@@ -18,6 +18,6 @@ public class WeeklyEventGotItemsCounter
     /// </summary>
     public Dictionary<CollectableItem, int> GetItems()
     {
-        return list;
+        return itemCounts;
     }
 }
