@@ -372,7 +372,7 @@ public class ZombieBehaviour : CommonUnitBehaviour
         var finalDamage = ApplyResistToDamage(dealer, dmgType, damage);
 
         var isCritical = options.TryGet(AttackOption.Critical, false);
-        var deny = options.TryGet(AttackOption.DenySpawnDamageEffect, false);
+        var denyDamageEffect = options.TryGet(AttackOption.DenySpawnDamageEffect, false);
 
         // A critical hit doubles the damage left after resistance; for example, 7 becomes 14.
         if (isCritical)
@@ -398,7 +398,7 @@ public class ZombieBehaviour : CommonUnitBehaviour
                 SoundManager.Instance.TryPlayOn<SoundsBattle>(m => m.MeleeHit(isCritical, dealer));
             }
         }
-        if (!deny)
+        if (!denyDamageEffect)
         {
             SpawnDamageEffect(dealer, dmgDirX, finalDamage, dmgType, canSpawnDamageEffect);
         }
