@@ -195,21 +195,21 @@ public class Room
     /// </summary>
     public Newtonsoft.Json.Linq.JObject ToJson()
     {
-        Newtonsoft.Json.Linq.JObject jobject = new Newtonsoft.Json.Linq.JObject();
-        jobject.Add(new Newtonsoft.Json.Linq.JProperty("League", this.League));
-        jobject.Add(new Newtonsoft.Json.Linq.JProperty("Ends", this.Ends));
+        Newtonsoft.Json.Linq.JObject json = new Newtonsoft.Json.Linq.JObject();
+        json.Add(new Newtonsoft.Json.Linq.JProperty("League", this.League));
+        json.Add(new Newtonsoft.Json.Linq.JProperty("Ends", this.Ends));
         // The object[] cast makes JArray treat each id as its own element instead of the whole
         // array as one.
-        jobject.Add(new Newtonsoft.Json.Linq.JProperty("UserIds", new Newtonsoft.Json.Linq.JArray((object[])this.UserIds)));
-        jobject.Add(new Newtonsoft.Json.Linq.JProperty("Nicks", new Newtonsoft.Json.Linq.JArray((object[])this.Nicks)));
-        jobject.Add(new Newtonsoft.Json.Linq.JProperty("Medals", new Newtonsoft.Json.Linq.JArray(this.Medals)));
-        jobject.Add(new Newtonsoft.Json.Linq.JProperty("CurUserIdx", this.CurUserIdx));
-        jobject.Add(new Newtonsoft.Json.Linq.JProperty("CurUserMedals", new Newtonsoft.Json.Linq.JArray(this.CurUserMedals)));
-        jobject.Add(new Newtonsoft.Json.Linq.JProperty("CurUserLostTo", new Newtonsoft.Json.Linq.JArray(this.CurUserLostTo ?? new int[0])));
-        jobject.Add(new Newtonsoft.Json.Linq.JProperty("Size", this.Size));
-        jobject.Add(new Newtonsoft.Json.Linq.JProperty("MinPromotePlace", this.MinPromotePlace));
-        jobject.Add(new Newtonsoft.Json.Linq.JProperty("MaxLeague", this.MaxLeague));
-        return jobject;
+        json.Add(new Newtonsoft.Json.Linq.JProperty("UserIds", new Newtonsoft.Json.Linq.JArray((object[])this.UserIds)));
+        json.Add(new Newtonsoft.Json.Linq.JProperty("Nicks", new Newtonsoft.Json.Linq.JArray((object[])this.Nicks)));
+        json.Add(new Newtonsoft.Json.Linq.JProperty("Medals", new Newtonsoft.Json.Linq.JArray(this.Medals)));
+        json.Add(new Newtonsoft.Json.Linq.JProperty("CurUserIdx", this.CurUserIdx));
+        json.Add(new Newtonsoft.Json.Linq.JProperty("CurUserMedals", new Newtonsoft.Json.Linq.JArray(this.CurUserMedals)));
+        json.Add(new Newtonsoft.Json.Linq.JProperty("CurUserLostTo", new Newtonsoft.Json.Linq.JArray(this.CurUserLostTo ?? new int[0])));
+        json.Add(new Newtonsoft.Json.Linq.JProperty("Size", this.Size));
+        json.Add(new Newtonsoft.Json.Linq.JProperty("MinPromotePlace", this.MinPromotePlace));
+        json.Add(new Newtonsoft.Json.Linq.JProperty("MaxLeague", this.MaxLeague));
+        return json;
     }
 }
 
