@@ -123,9 +123,8 @@ public abstract class CommonBaseBehaviour : CommonBehaviour, ICommonBehaviour
         blinkTween = DOTween.Sequence();
         foreach (var mask in masks)
         {
-            var m = mask;
-            blinkTween.Insert(0f, DOTween.ToAlpha(() => m.color, c => m.color = c, 1f, BlinkTime));
-            blinkTween.Insert(BlinkTime, DOTween.ToAlpha(() => m.color, c => m.color = c, 0f, BlinkTime));
+            blinkTween.Insert(0f, DOTween.ToAlpha(() => mask.color, c => mask.color = c, 1f, BlinkTime));
+            blinkTween.Insert(BlinkTime, DOTween.ToAlpha(() => mask.color, c => mask.color = c, 0f, BlinkTime));
         }
         blinkTween.OnKill(() => blinkTween = null);
     }

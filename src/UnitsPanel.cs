@@ -26,12 +26,11 @@ public class UnitsPanel : MonoBehaviour
 
         foreach (CreatureType type in UnitsManager.Instance.UnitsSelectedForBattle)
         {
-            CreatureType unitType = type;
             Button button = Instantiate(buttonPrefab, buttonsHolder, false);
-            button.name = unitType.ToString();
-            button.onClick.AddListener(() => OnUnitClicked(unitType));
+            button.name = type.ToString();
+            button.onClick.AddListener(() => OnUnitClicked(type));
             button.gameObject.SetActive(true);
-            buttons[unitType] = button;
+            buttons[type] = button;
         }
     }
 
