@@ -9,16 +9,16 @@ public class CreatureInstance
     public CreatureInstance(CreatureTemplate template, int bonusBattle = 0)
     {
         Template = template;
-        float k = (100 + bonusBattle) / 100f;
-        HealthPoints = new HealthPoints(UnityEngine.Mathf.RoundToInt(template.HP * k), template.Shield);
+        float bonusFactor = (100 + bonusBattle) / 100f;
+        HealthPoints = new HealthPoints(UnityEngine.Mathf.RoundToInt(template.HP * bonusFactor), template.Shield);
         HealthPoints.RestoreFullShield();
         Speed = new MoveSpeed(template.Speed);
         MeleeDamage = new Damage(template.MeleeDamage);
-        MeleeDamage.Value = UnityEngine.Mathf.RoundToInt(MeleeDamage.Value * k);
+        MeleeDamage.Value = UnityEngine.Mathf.RoundToInt(MeleeDamage.Value * bonusFactor);
         if (template.Weapon != null)
         {
             Weapon = new Weapon(template.Weapon);
-            Weapon.Damage.Value = UnityEngine.Mathf.RoundToInt(Weapon.Damage.Value * k);
+            Weapon.Damage.Value = UnityEngine.Mathf.RoundToInt(Weapon.Damage.Value * bonusFactor);
         }
         Agility = template.Agility;
         Aggression = template.Aggression;

@@ -124,8 +124,8 @@ public class QuestReward
                 Add(sum.Packs, p.Key, p.Value);
             foreach (var i in r.Items)
                 Add(sum.Items, i.Key, i.Value);
-            foreach (var b2 in r.Buffs)
-                Add(sum.Buffs, b2.Key, b2.Value);
+            foreach (var buff in r.Buffs)
+                Add(sum.Buffs, buff.Key, buff.Value);
             foreach (var c in r.CarParts)
                 Add(sum.CarParts, c.Key, c.Value);
             sum.Paints.AddRange(r.Paints);
