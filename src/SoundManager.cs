@@ -177,12 +177,12 @@ public class SoundManager : MonoBehaviour
 
     public void PauseBattleSounds()
     {
-        foreach (KeyValuePair<AudioSource, Func<bool, bool>> checker in battleAudioCheckers)
+        foreach (KeyValuePair<AudioSource, Func<bool, bool>> pair in battleAudioCheckers)
         {
-            if (checker.Key != null && checker.Key.isPlaying && !checker.Value(true))
+            if (pair.Key != null && pair.Key.isPlaying && !pair.Value(true))
             {
-                checker.Key.Pause();
-                pausedSources.Add(checker.Key);
+                pair.Key.Pause();
+                pausedSources.Add(pair.Key);
             }
         }
     }
