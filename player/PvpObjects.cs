@@ -11,15 +11,15 @@ public static class PvpObjects
     {
         var gui = Prefabs.Create("PVPBattleGui");
         gui.AddComponent<RectTransform>();
-        var component = gui.AddComponent<PVPBattleGui>();
+        var battleGui = gui.AddComponent<PVPBattleGui>();
         var start = UIChild(gui, "StartBanner");
         var result = UIChild(gui, "ResultBanner");
         result.SetActive(false);
-        SerializedFields.Set(component, "startBanner", start);
-        SerializedFields.Set(component, "startText", Label(start, "Text"));
-        SerializedFields.Set(component, "resultBanner", result);
-        SerializedFields.Set(component, "resultText", Label(result, "Text"));
-        return component;
+        SerializedFields.Set(battleGui, "startBanner", start);
+        SerializedFields.Set(battleGui, "startText", Label(start, "Text"));
+        SerializedFields.Set(battleGui, "resultBanner", result);
+        SerializedFields.Set(battleGui, "resultText", Label(result, "Text"));
+        return battleGui;
     }
 
     public static BusPresenter BusPresenterPrefab()
@@ -37,12 +37,12 @@ public static class PvpObjects
     {
         var menu = Prefabs.Create("EndPVPBattleMenu");
         menu.AddComponent<RectTransform>();
-        var component = menu.AddComponent<EndPVPBattleMenu>();
-        SerializedFields.Set(component, "resultText", Label(menu, "Result"));
+        var endMenu = menu.AddComponent<EndPVPBattleMenu>();
+        SerializedFields.Set(endMenu, "resultText", Label(menu, "Result"));
         var button = UIChild(menu, "Continue");
         button.AddComponent<Image>();
-        SerializedFields.Set(component, "buttonContinue", button.AddComponent<Button>());
-        return component;
+        SerializedFields.Set(endMenu, "buttonContinue", button.AddComponent<Button>());
+        return endMenu;
     }
 
     private static TextV2 Label(GameObject parent, string name)
