@@ -41,7 +41,7 @@ public static class BackdropObjects
         var parallax = ScriptableObject.CreateInstance<SpriteHolder>();
         var sprites = new List<Sprite>();
         foreach (KeyValuePair<string, Vector2> sprite in ParallaxSprites)
-            sprites.Add(Sprite.Blank(sprite.Key, (int)sprite.Value.x, (int)sprite.Value.y));
+            sprites.Add(Sprite.Blank(sprite.Key, sprite.Value.x, sprite.Value.y));
         SerializedFields.Set(parallax, "sprites", sprites);
 
         var barricade = ScriptableObject.CreateInstance<SpriteHolder>();
