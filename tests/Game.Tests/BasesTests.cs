@@ -141,10 +141,10 @@ public class BasesTests
         var zombie = Spawn(CreatureType.z_naked, x);
         zombie.Creature.HealthPoints.Max = 100000;
         zombie.Creature.HealthPoints.Restore(100000);
-        Battle.UnitRegister.UnitWasAttacked += (d, a, damage, type, dir, o) =>
+        Battle.UnitRegister.UnitWasAttacked += (attacker, attacked, damage, type, dir, options) =>
         {
-            if (a == zombie && d == dealer)
-                hit(damage, o.TryGet(AttackOption.Critical, false));
+            if (attacked == zombie && attacker == dealer)
+                hit(damage, options.TryGet(AttackOption.Critical, false));
         };
         return zombie;
     }
