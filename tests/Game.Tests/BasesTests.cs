@@ -215,7 +215,7 @@ public class BasesTests
 
         for (int i = 0; i < 400 && sounds.LastOrDefault() != "saw_release"; i++)
         {
-            InputLines.RunFrames(1 / 60f);
+            InputLines.RunFrames(Engine.RealStep);
             if (animator.GetCurrentAnimatorStateInfo(0).IsName("SpecialIdle"))
                 saw.Creature.MeleeDamage.CritChance = 0f;
             if (source.clip != null && sounds.LastOrDefault() != source.clip.name)

@@ -206,7 +206,7 @@ public class PresentationTests
         CameraController camera = GameController.Instance.CameraController;
 
         camera.ShakeOnBulletShot();
-        InputLines.RunFrames(1f / 60f);
+        InputLines.RunFrames(Engine.RealStep);
         Assert.InRange(camera.transform.localPosition.magnitude, 3.5f, 4f);
         camera.ShakeOnGroundHit(0.5f, 2);
         InputLines.RunFrames(0.2f);
