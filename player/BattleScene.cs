@@ -21,7 +21,7 @@ public static class BattleScene
         ApplyOptions(Scenes.Options);
 
         UnitPrefabs.Register();
-        AssetBundle backdrop = BackdropObjects.RegisterBundle(SetIds());
+        AssetBundle backdrop = BackdropObjects.RegisterBundle(BackdropSetIds());
         backdrop.Add("banditsbase", BasePrefabs.BanditsBase());
         EffectObjects.Register();
 
@@ -127,7 +127,7 @@ public static class BattleScene
             settings.PVPSettings = PVPManager.Instance.CreateUserFightSettings();
     }
 
-    private static int[] SetIds()
+    private static int[] BackdropSetIds()
     {
         return new[] { 1, 2, 3 };
     }
