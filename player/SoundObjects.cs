@@ -18,7 +18,7 @@ public static class SoundObjects
         var master = new AudioMixerGroup("Master", mixer);
         var battle = new AudioMixerGroup("Battle", mixer);
 
-        GameObject battleSet = Set<SoundsBattle>(battle);
+        GameObject battleSet = SoundSet<SoundsBattle>(battle);
         // The scene's sandstorm source holds its own looping clip; the code only plays and fades it.
         var sandstorm = SerializedFields.Get<AudioSource>(battleSet.GetComponent<SoundsBattle>(), "sourceSandstorm");
         sandstorm.clip = AudioClip.Blank("sandstorm", 10f);
@@ -27,10 +27,10 @@ public static class SoundObjects
         var manager = game.AddComponent<SoundManager>();
         SerializedFields.Set(manager, "masterGroup", master);
         SerializedFields.Set(manager, "battleGroup", battle);
-        SerializedFields.Set(manager, "bundles", new[] { battleSet, Set<SoundsCommon>(master), Set<SoundsBusUpgrade>(master) });
+        SerializedFields.Set(manager, "bundles", new[] { battleSet, SoundSet<SoundsCommon>(master), SoundSet<SoundsBusUpgrade>(master) });
     }
 
-    private static GameObject Set<T>(AudioMixerGroup group) where T : MonoBehaviour
+    private static GameObject SoundSet<T>(AudioMixerGroup group) where T : MonoBehaviour
     {
         GameObject prefab = Prefabs.Create(typeof(T).Name);
         T set = prefab.AddComponent<T>();
