@@ -286,7 +286,7 @@ public class BattleLoot : MonoBehaviour
 
 	private void SpawnBattleLoot(CommonUnitBehaviour unit)
 	{
-		// Loot only spawns while the battle state is 0; kills after that state changes drop
+		// Loot only spawns while the battle is in progress; kills after that state changes drop
 		// nothing.
 		if (GameController.Instance.BattleState == GameController.BattleStateEnum.InProgress)
 		{
