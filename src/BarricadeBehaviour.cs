@@ -130,7 +130,7 @@ public class BarricadeBehaviour : CommonBaseBehaviour
 							itemInstance.transform.position = new Vector3(
 								this.transform.position.x - 100f + UnityEngine.Random.Range(-50, 50),
 								0f,
-								UnityEngine.Random.Range(0f, 92f));
+								UnityEngine.Random.Range(GameController.RoadMinZ, GameController.RoadMaxZ));
 							itemInstance.Init(item.Key, item.Value, 1.5f);
 						}
 					}

@@ -249,7 +249,7 @@ public class BuffActionsManager : IDisposable
 		int minX = (int)GameController.Instance.LeftTeam.Base.Right + 20;
 		int maxX = (int)GameController.Instance.RightTeam.Base.Left - 20;
 		position.x = UnityEngine.Random.Range(minX, maxX + 1);
-		position.z = UnityEngine.Random.Range(0f, 92f);
+		position.z = UnityEngine.Random.Range(GameController.RoadMinZ, GameController.RoadMaxZ);
 		fxLoot.Init(BattleLoot.InBattleItemType.Water, waterAmountPerDrop);
 		fxLoot.transform.position = position;
 	}
