@@ -21,7 +21,6 @@ public class AttackManager
             if (target == null)
                 throw new System.Exception("AttackManager can't attack target who == null");
 
-            bool killed = target.Attacked(dealer, damage, dmgType, dmgDirX, options);
-            return killed;
+            return target.Attacked(dealer, damage, dmgType, dmgDirX, options);
         }
     }
