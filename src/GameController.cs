@@ -699,10 +699,8 @@ public class GameController : SceneController
         busBehaviour.CarSlowsFinished += this.BusCarSlowsFinished;
         HumanSpawner leftSpawner = busBehaviour.Spawner;
         BusBehaviour leftBase = busBehaviour.BusBehaviour;
-        // The water rate is WaterGainSpeedPer10Seconds divided by StackEffectsZoneSize, which is
-        // 10, e.g. 30 per 10 s gives 3. That yields a per-second rate only while the zone size
-        // stays 10; changing the constant also changes water gain.
-        WaterManager waterManager = new WaterManager(BattleParams.Instance.WaterGainSpeedPer10Seconds / StackEffectsZoneSize);
+        // The water rate is per second, e.g. 30 per 10 s gives 3.
+        WaterManager waterManager = new WaterManager(BattleParams.Instance.WaterGainSpeedPer10Seconds / 10f);
         waterManager.SetActive(true);
         // The team is assigned before the spawner and base are initialised, so calls made during
         // their Init can already reach LeftTeam through this controller.
