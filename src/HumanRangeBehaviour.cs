@@ -735,7 +735,7 @@ public class HumanRangeBehaviour : CommonHumanBehaviour
             }
         }
 
-        NoiseManager.NoiseEmitter emitter = ((NoiseManager.INoiseEntity)this).NoiseEmitter;
+        NoiseManager.NoiseEmitter emitter = NoiseEmitter;
 
         if(emitter != null)
         {

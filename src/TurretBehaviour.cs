@@ -255,8 +255,7 @@ public class TurretBehaviour: CommonBaseBehaviour, NoiseManager.INoiseEntity
 		for (int i = 0; i < Creature.Weapon.Charges; i++)
 			SpawnBullet();
 
-		// Cast to the interface so the noise emitter is read through NoiseManager.INoiseEntity.
-		var noise = ((NoiseManager.INoiseEntity)this).NoiseEmitter;
+		var noise = NoiseEmitter;
 		if (noise != null)
 			noise.EmitNoise(Creature.Weapon.WeaponNoise);
 	}
