@@ -11,7 +11,7 @@ public abstract class CommonHumanBehaviour : CommonUnitBehaviour
     /// <summary>
     /// After a win the bus drives off along the far lanes, from this z up.
     /// </summary>
-    private const float BusWayMinZ = 64f;
+    protected const float BusWayMinZ = 64f;
     private const float BusWayFreeZ = 50f;
 
     private static int nameGenerator = 0;

@@ -353,7 +353,7 @@ public class HumanBehaviour : CommonHumanBehaviour
     {
         Func<ICommonBehaviour, bool> defaultCondition = t => true;
         // After leaving the bus way only targets with z below 64 are considered.
-        Func<ICommonBehaviour, bool> backwardCondition = t => t.XYZ.z < 64f;
+        Func<ICommonBehaviour, bool> backwardCondition = t => t.XYZ.z < BusWayMinZ;
  
         if (DidMoveAwayFromBusWay)
         {
@@ -369,7 +369,7 @@ public class HumanBehaviour : CommonHumanBehaviour
     {
         Func<ICommonBehaviour, bool> defaultCondition = t => UnitsManager.IsBase(t.CreatureType) == false;
         Func<ICommonBehaviour, bool> backwardCondition = t => UnitsManager.IsBase(t.CreatureType) == false &&
-                                                              t.XYZ.z < 64f;
+                                                              t.XYZ.z < BusWayMinZ;
  
         if (DidMoveAwayFromBusWay)
         {

@@ -515,7 +515,7 @@ public class HumanRangeBehaviour : CommonHumanBehaviour
         if (DidMoveAwayFromBusWay)
         {
             // After leaving the bus way only targets below Z 64 are considered.
-            return t.XYZ.z < 64f;
+            return t.XYZ.z < BusWayMinZ;
         }
 
         return true;
